@@ -1,0 +1,7 @@
+namespace Kuchibi
+{
+    /**
+     * Different game modes.
+     */
+    public enum Mode { MARATHON, TIMER, SURVIVAL, SCRAMBLE };
+}
