@@ -313,7 +313,7 @@ namespace GameLib
                 {
                   // NONE stops the dialog from being queued again on every frame while it is open.
                   this.mMainThreadAction = MainThreadAction.NONE;
-                  this.mMyGame.MessageBoxQueue.addMessage( this.mMyGame.getResourceText( "gameInit_noProfileDialog_title" ), this.mMyGame.getResourceText( "gameInit_noProfileDialog_msg" ), new string[] { this.mMyGame.getResourceText( "gameInit_noProfileDialog_choice_1" ), this.mMyGame.getResourceText( "gameInit_noProfileDialog_choice_2" ) }, 1, MessageBoxQueue.Icon.ALERT,
+                  this.mMyGame.MessageBoxQueue.addMessage( this.mMyGame.getResourceText( "gameInit_noProfileDialog_title" ), this.mMyGame.getResourceText( "gameInit_noProfileDialog_msg" ), new string[] { this.mMyGame.getResourceText( "gameInit_noProfileDialog_choice_1" ), this.mMyGame.getResourceText( "gameInit_noProfileDialog_choice_2" ) }, 1, MessageBoxQueue.Icon.QUESTION,
                     delegate( IAsyncResult callbackResult )
                     {
                       if ( callbackResult.IsCompleted )
@@ -617,7 +617,7 @@ namespace GameLib
           }
           else if ( ( MainThreadAction )result.AsyncState == MainThreadAction.SELECT_STORAGE_DEVICE )
           {
-            this.mMyGame.MessageBoxQueue.addMessage( this.mMyGame.getResourceText( "saveWorker_noDeviceSelectedDialog_title" ), this.mMyGame.getResourceText( "saveWorker_noDeviceSelectedDialog_msg" ), new string[] { this.mMyGame.getResourceText( "saveWorker_noDeviceSelectedDialog_choice_1" ), this.mMyGame.getResourceText( "saveWorker_noDeviceSelectedDialog_choice_2" ) }, 1, MessageBoxQueue.Icon.ALERT,
+            this.mMyGame.MessageBoxQueue.addMessage( this.mMyGame.getResourceText( "saveWorker_noDeviceSelectedDialog_title" ), this.mMyGame.getResourceText( "saveWorker_noDeviceSelectedDialog_msg" ), new string[] { this.mMyGame.getResourceText( "saveWorker_noDeviceSelectedDialog_choice_1" ), this.mMyGame.getResourceText( "saveWorker_noDeviceSelectedDialog_choice_2" ) }, 1, MessageBoxQueue.Icon.QUESTION,
               delegate( IAsyncResult callbackResult )
               {
                 if ( callbackResult.IsCompleted )
@@ -670,7 +670,7 @@ namespace GameLib
           {
             // The device was removed while loading. After the player acknowledges, the selector is
             // shown again. mShowTimeCounter is null by then, so no minimum wait applies.
-            this.mMyGame.MessageBoxQueue.addMessage( this.mMyGame.getResourceText( "saveWorker_deviceRemovedDuringLoadDialog_title" ), this.mMyGame.getResourceText( "saveWorker_deviceRemovedDuringLoadDialog_msg" ), MessageBoxQueue.OK_BUTTON, 0, MessageBoxQueue.Icon.ERROR,
+            this.mMyGame.MessageBoxQueue.addMessage( this.mMyGame.getResourceText( "saveWorker_deviceRemovedDuringLoadDialog_title" ), this.mMyGame.getResourceText( "saveWorker_deviceRemovedDuringLoadDialog_msg" ), MessageBoxQueue.OK_BUTTON, 0, MessageBoxQueue.Icon.RED_X,
               delegate( IAsyncResult callbackResult )
               {
                 lock ( this.SYNC )
@@ -743,7 +743,7 @@ namespace GameLib
     /// <summary>
     /// Returns the previous mode so the caller can restore it, or None when there is no profile.
     /// </summary>
-    public GamerPresenceMode setGamerPresence( GamerPresenceMode mode, Nullable<int> value )
+    public GamerPresenceMode setGamerPresence( GamerPresenceMode mode, Nullable<int> value = null )
     {
       if ( this.mPlayer != null )
       {
@@ -818,7 +818,7 @@ namespace GameLib
           PresentationParameters parameters = this.mGraphics.PresentationParameters;
           // The render target matches the back buffer in size, format and multisampling, so the
           // game draws into it just as it would to the screen.
-          this.mRenderTarget = new RenderTarget2D( this.mGraphics, parameters.BackBufferWidth, parameters.BackBufferHeight, 1, parameters.BackBufferFormat, parameters.MultiSampleType, parameters.MultiSampleQuality );
+          this.mRenderTarget = new RenderTarget2D( this.mGraphics, parameters.BackBufferWidth, parameters.BackBufferHeight, false, parameters.BackBufferFormat, DepthFormat.Depth24Stencil8, (int)parameters.MultiSampleType, RenderTargetUsage.PreserveContents );
         }
       }
       else

@@ -11,7 +11,7 @@ using GameLib;
 using GameLib.GamePad;
 using GameLib.Animation;
 using Kuchibi.Scene;
-using Kuchibi.Stones.Extra;
+using ExtraType = Kuchibi.Stones.Extra.ExtraType;
 using Kuchibi.Stones;
 using GameLib.IO;
 using GameLib.UI;
@@ -60,8 +60,8 @@ namespace Kuchibi{
 
 		protected StickControl mStick = StickControl.getControl(StickControl.St.LEFT);
 		protected ButtonControl mAButton = ButtonControl.getControl(ButtonControl.Bt.A);
-		protected ButtonControl mLButton = ButtonControl.getControl(ButtonControl.Bt.LB);
-		protected ButtonControl mRButton = ButtonControl.getControl(ButtonControl.Bt.RB);
+		protected ButtonControl mLButton = ButtonControl.getControl(ButtonControl.Bt.LEFT_SHOULDER);
+		protected ButtonControl mRButton = ButtonControl.getControl(ButtonControl.Bt.RIGHT_SHOULDER);
 		protected ButtonControl mStartButton = ButtonControl.getControl(ButtonControl.Bt.START);
 		protected ButtonControl mBButton = ButtonControl.getControl(ButtonControl.Bt.B);
 		protected ButtonControl mBackButton = ButtonControl.getControl(ButtonControl.Bt.BACK);
@@ -356,7 +356,7 @@ namespace Kuchibi{
 						}
 						break;
 					case BoardPhase.WAIT_FOR_SCORE:
-						if(mScoreManager.Phase == ScoreManager.ScorePhase.NOT_RUNNING){
+						if(mScoreManager.Phase == ScoreManager.ScorePhase.NONE){
 							handleBoardPhaseWaitForScoreCompleted();
 							if(mBoardPhase == BoardPhase.PLAY){
 								GameDataBase gameData = mMyGame.SaveGame.getGameData();
@@ -469,7 +469,7 @@ namespace Kuchibi{
 			}else{
 				if(!mJokerSelector.Enabled){
 					StickControl.Dir dir = mStick.getStickDirection8(pad, elapsedSeconds, STICK_WAIT_TIME);
-					if(dir != StickControl.Dir.CENTER && dir != StickControl.Dir.INVALID){
+					if(dir != StickControl.Dir.NONE && dir != StickControl.Dir.UNCHANGED){
 						Point newCurrent = mCurrent;
 						// X and Y are changed separately, so a diagonal press moves one cell in
 						// both directions and the cursor stays inside 0..BOARD_SIZE-1.

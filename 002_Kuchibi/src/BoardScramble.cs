@@ -94,7 +94,7 @@ namespace Kuchibi
 			{
 				// The refill restart waits until the board is idle so it does not cut into a
 				// running phase.
-				if (mBoardPhase == BoardPhase.IDLE)
+				if (mBoardPhase == BoardPhase.PLAY)
 				{
 					mCheckForLoop = false;
 					mBoardPhase = BoardPhase.REFILL;
@@ -105,7 +105,7 @@ namespace Kuchibi
 
 			// The X button drops the current stone at once, but not while the joker selector is
 			// open.
-			if (!mMyGame.isPaused() && mBoardPhase <= BoardPhase.DROP_STONES)
+			if (!mMyGame.isPaused() && mBoardPhase <= BoardPhase.REFILL)
 			{
 				if (!mJokerSelector.Enabled)
 				{

@@ -20,7 +20,7 @@ namespace Kuchibi
         }
 
         public GameData(KuchibiGame myGame)
-            : base(SaveWorker.StorageType.LOCAL_STORAGE, FILE_NAME, myGame)
+            : base(SaveWorker.StorageType.GAME, FILE_NAME, myGame)
         {
         }
 

@@ -8,7 +8,7 @@ using Kuchibi.Scene;
 using GameLib;
 using GameLib.IO;
 using GameLib.UI;
-using Kuchibi.Stones.Extra;
+using ExtraType = Kuchibi.Stones.Extra.ExtraType;
 
 namespace Kuchibi
 {

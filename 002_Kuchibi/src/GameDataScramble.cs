@@ -1,6 +1,6 @@
 using GameLib.IO;
 using Kuchibi.Scene;
-using Kuchibi.Stones.Extra;
+using ExtraType = Kuchibi.Stones.Extra.ExtraType;
 using System.IO;
 
 namespace Kuchibi

@@ -1,7 +1,7 @@
 using GameLib;
 using GameLib.IO;
 
-using Kuchibi.Stones.Extra;
+using ExtraType = Kuchibi.Stones.Extra.ExtraType;
 
 namespace Kuchibi {
 	public class GameDataSurvival : GameDataBase

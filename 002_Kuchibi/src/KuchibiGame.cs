@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
-using GameLib.Input;
 using GameLib.IO;
 using GameLib.Scene;
 using GameLib.UI;

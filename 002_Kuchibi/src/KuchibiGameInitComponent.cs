@@ -91,7 +91,7 @@ namespace Kuchibi
 			mMessage = new TextElem(Resources.gameInit_msg_loadingGameData, mMyGame.StandardFont, KuchibiGame.DIALOG_TITLE_COLOR);
 			// Centers the text horizontally at x = 640 and shifts it up by half its height, so its
 			// middle sits at y = 360.
-			mMessage.setPosInfo(new Vector2(640, 360 - mMessage.Bounds.Y / 2), 0, Align.Center);
+			mMessage.setPosInfo(new Vector2(640, 360 - mMessage.Bounds.Y / 2), 0, Align.CENTER);
 			mMessage.Alpha = 0;
 			mTextFadeIn = new AlphaFadeIn(mMessage, 0.5f);
 			mAnimations.add(mTextFadeIn);
@@ -117,7 +117,7 @@ namespace Kuchibi
 			mAnimations.add(mPulse);
 
 			mDefineZoomMessage = new Frame(mMyGame);
-			mDefineZoomMessage.Anchor = Anchor.Center;
+			mDefineZoomMessage.Anchor = Anchor.CENTER;
 			mDefineZoomMessage.Padding = 280;
 		}
 
@@ -126,8 +126,8 @@ namespace Kuchibi
 			base.Update(gameTime);
 
 			// add some stones
-			if (mMainThreadAction > MainThreadAction.SHOW_MAIN_MENU
-			&&  mMainThreadAction < MainThreadAction.SIGNED_OUT
+			if (mMainThreadAction > MainThreadAction.HIDE_SPLASH_SCREEN
+			&&  mMainThreadAction < MainThreadAction.INIT_COMPLETE
 			&&  !mShowDefineZoomMessage)
 			{
 				float elapsedSeconds = (float)gameTime.ElapsedGameTime.TotalSeconds;
@@ -316,7 +316,7 @@ namespace Kuchibi
 			// lines.
 			mDefineZoomMessage.Lines.clearLines();
 
-			mDefineZoomMessage.Lines.setTextAttributes(mMyGame.StandardFont, 0.8f, KuchibiGame.DIALOG_TITLE_COLOR, Align.Left);
+			mDefineZoomMessage.Lines.setTextAttributes(mMyGame.StandardFont, 0.8f, KuchibiGame.DIALOG_TITLE_COLOR, Align.LEFT);
 			if (firstGameStart)
 			{
 				mDefineZoomMessage.Lines.addText(Resources.gameInit_msg_defineZoomAtFirstStart);
@@ -326,17 +326,17 @@ namespace Kuchibi
 				mDefineZoomMessage.Lines.addText(Resources.gameInit_msg_defineZoom);
 			}
 			mDefineZoomMessage.Lines.addVertPadding(25);
-			mDefineZoomMessage.Lines.setTextAttributes(mMyGame.XBoxButtonsFont, Color.White, Align.Center);
+			mDefineZoomMessage.Lines.setTextAttributes(mMyGame.XBoxButtonsFont, Color.White, Align.CENTER);
 			// Glyph from the controller-button font, drawn in white; the line after it continues
 			// on the same row.
 			mDefineZoomMessage.Lines.addText("b");
 
-			mDefineZoomMessage.Lines.setTextAttributes(mMyGame.StandardFont, 0.8f, KuchibiGame.DIALOG_TITLE_COLOR, Align.Left);
+			mDefineZoomMessage.Lines.setTextAttributes(mMyGame.StandardFont, 0.8f, KuchibiGame.DIALOG_TITLE_COLOR, Align.LEFT);
 			if (firstGameStart)
 			{
 				mDefineZoomMessage.Lines.addText(" " + Resources.msg_continue);
 				mDefineZoomMessage.Lines.addVertPadding(25);
-				mDefineZoomMessage.Lines.setTextAttributes(((KuchibiGame)mMyGame).SmallFont, 0.9f, KuchibiGame.DIALOG_TITLE_COLOR, Align.Center);
+				mDefineZoomMessage.Lines.setTextAttributes(((KuchibiGame)mMyGame).SmallFont, 0.9f, KuchibiGame.DIALOG_TITLE_COLOR, Align.CENTER);
 				mDefineZoomMessage.Lines.addText(Resources.gameInit_msg_defineZoomInOptionsMenu);
 			}
 			else

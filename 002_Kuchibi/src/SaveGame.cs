@@ -113,7 +113,7 @@ namespace Kuchibi {
 
         #region constructors
         public SaveGame(KuchibiGame myGame) :
-            base(SaveWorker.StorageType.USER, FILE_NAME, myGame) {
+            base(SaveWorker.StorageType.PLAYER, FILE_NAME, myGame) {
         }
         #endregion
 

@@ -2,7 +2,7 @@ namespace Kuchibi
 {
     using GameLib.IO;
     using Kuchibi.Scene;
-    using Kuchibi.Stones.Extra;
+    using ExtraType = Kuchibi.Stones.Extra.ExtraType;
     using Kuchibi.UI.Help;
     using Microsoft.Xna.Framework.Graphics;
     using System.Collections;

@@ -62,11 +62,6 @@ namespace GameLib.Animation
         void setRotation(RotateAnimation3D.Axis axis, float rotation);
     }
 
-    /// <summary>
-    /// Receives the progress the animation had reached when it ended.
-    /// </summary>
-    public delegate void AnimationEndDelegate(float totalProgress);
-
     public interface FilmStripAnimationTarget
     {
         int CurrentFrame { set; }

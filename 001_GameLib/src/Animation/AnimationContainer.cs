@@ -15,7 +15,7 @@ namespace GameLib.Animation
         private List<AnimationBase> mAnimations;
 
 
-        public AnimationBase add(AnimationBase animation)
+        public T add<T>(T animation) where T : AnimationBase
         {
             lock (SYNC)
             {

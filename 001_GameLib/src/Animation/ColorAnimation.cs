@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 using GameLib.Scene;
-using GameLib.Animation.Target;
 
 namespace GameLib.Animation
 {

@@ -6,8 +6,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 using GameLib.Scene;
-using GameLib.Animation.Target;
-using GameLib.GameLib.Scene.UI.Scene2D;
 
 namespace GameLib.Animation
 {

@@ -4,7 +4,6 @@ using System.Linq;
 
 using Microsoft.Xna.Framework;
 using GameLib.Scene;
-using GameLib.Animation.Target;
 
 namespace GameLib.Animation
 {

@@ -128,7 +128,7 @@ namespace GameLib.Animation
             // The motors are set at once, so they are already at the start level before the first
             // update.
             mBeginVibration = mInitialVibration;
-            GamePad.SetVibration(mTarget, mBeginVibration.X, mBeginVibration.Y);
+            Microsoft.Xna.Framework.Input.GamePad.SetVibration(mTarget, mBeginVibration.X, mBeginVibration.Y);
             mCurrentVibration = mBeginVibration;
             // Indexes mVibrations with the frame base.start() leaves current. Starting with no
             // vibrations added throws.
@@ -168,7 +168,7 @@ namespace GameLib.Animation
             mCurrentVibration.Y = (float)(mBeginVibration.Y + (mEndVibration.Y - mBeginVibration.Y) * frameProgress);
             // The motors are set on every update, so for this player they replace any SetVibration
             // made elsewhere while the animation runs.
-            GamePad.SetVibration(mTarget, mCurrentVibration.X, mCurrentVibration.Y);
+            Microsoft.Xna.Framework.Input.GamePad.SetVibration(mTarget, mCurrentVibration.X, mCurrentVibration.Y);
         }
 
         #endregion

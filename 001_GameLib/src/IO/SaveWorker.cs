@@ -1,16 +1,12 @@
 using GameLib.IO;
 using GameLib.Animation;
-using GameLib.Factory;
 using GameLib.GamePad;
-using GameLib.GameLib.UI;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Storage;
 using GameLib.Scene;
-using GameLib.Animation.Target;
-using GameLib.GameLib.Scene.UI.Scene3D;
 using GameLib.UI;
 using System;
 using System.Collections.Generic;

@@ -140,8 +140,8 @@ namespace GameLib.Scene
 			MultiSampleType mulType = pp.MultiSampleType;
 			int muliQu = pp.MultiSampleQuality;
             
-			mRenderTarget1 = new RenderTarget2D(graphics, width, height, 1, format, mulType, muliQu);
-			mRenderTarget2 = new RenderTarget2D(graphics, width, height, 1, format, mulType, muliQu);
+			mRenderTarget1 = new RenderTarget2D(graphics, width, height, false, format, DepthFormat.Depth24Stencil8, (int)mulType, RenderTargetUsage.PreserveContents);
+			mRenderTarget2 = new RenderTarget2D(graphics, width, height, false, format, DepthFormat.Depth24Stencil8, (int)mulType, RenderTargetUsage.PreserveContents);
 		}
 
 		public void prepare(GraphicsDevice graphics)
@@ -253,7 +253,7 @@ namespace GameLib.Scene
 			}
 			else
 			{
-				mSceneRenderTarget = new RenderTarget2D(graphics, width, height, 1, format, pp.MultiSampleType, pp.MultiSampleQuality);
+				mSceneRenderTarget = new RenderTarget2D(graphics, width, height, false, format, DepthFormat.Depth24Stencil8, (int)pp.MultiSampleType, RenderTargetUsage.PreserveContents);
 
 				if (mPreviousScene != null)
 				{

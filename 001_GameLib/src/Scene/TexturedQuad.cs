@@ -207,7 +207,7 @@ namespace GameLib.Scene
             {
                 // Only directional light 0 stays on. calculateColors sets that light's colours, so
                 // it controls all directional lighting of the quad.
-                qi.mEffect = new BasicEffect(graphicsDevice, null);
+                qi.mEffect = new BasicEffect(graphicsDevice);
                 qi.mEffect.EnableDefaultLighting();
                 qi.mEffect.DirectionalLight1.Enabled = false;
                 qi.mEffect.DirectionalLight2.Enabled = false;
@@ -223,7 +223,7 @@ namespace GameLib.Scene
 
             foreach (QuadInfo qi in mQuadInfos)
             {
-                qi.mVertexDeclaration = new VertexDeclaration(graphicsDevice, VertexPositionNormalTexture.VertexElements);
+                qi.mVertexDeclaration = new VertexDeclaration(VertexPositionNormalTexture.VertexElements);
             }
 
         }

@@ -45,8 +45,8 @@ namespace GameLib.Scene
             mDisplacementBuffer = new RenderTarget2D(myGame.GraphicsDevice, 
                 mViewportSize.X, 
                 mViewportSize.Y, 
-                1, 
-                SurfaceFormat.Vector2);
+                false, 
+                SurfaceFormat.Vector2, DepthFormat.None);
 
             // Sized and formatted like the back buffer so that it can take a resolve of it.
             mPreviousScene = new ResolveTexture2D(myGame.GraphicsDevice, 

@@ -17,7 +17,7 @@ namespace GameLib.TopScore
         /// A comparator for sorting the top score entries
         /// </summary>
         /// <param name="other">Another TopScoreEntry</param>
-        /// <returns>-1 if this entry is better, 1 if other entry is better</returns>
+        /// <returns>1 if this entry is better, -1 if other entry is better, 0 if they rank the same</returns>
         public abstract int compareTo(TopScoreEntry other);
 
         public bool IsLocalEntry{

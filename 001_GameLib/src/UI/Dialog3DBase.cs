@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using GameLib.Factory;
 using GameLib.Scene;
 
 using Microsoft.Xna.Framework;
@@ -45,6 +44,11 @@ namespace GameLib.UI
                 elem.draw(device, view, boundingFrustum);
             }
         }
+
+        /// <summary>
+        /// 3D elements are placed by the view; the sprite batch is not transformed.
+        /// </summary>
+        public virtual Matrix getTransformMatrix() { return Matrix.Identity; }
 
         public abstract void showDialog();
         public abstract void dialogWasHidden();

@@ -32,7 +32,7 @@ namespace GameLib.UI
 			if(((GameBase)Game).IsActive)
 			{
 				IDialog current = mDialogStack.Peek();
-				current.update(GamePad.GetState(((GameBase)Game).PlayerIndex), (float) gameTime.ElapsedGameTime.TotalSeconds);
+				current.update(Microsoft.Xna.Framework.Input.GamePad.GetState(((GameBase)Game).PlayerIndex), (float) gameTime.ElapsedGameTime.TotalSeconds);
 				current.updateAnimations((float) gameTime.ElapsedGameTime.TotalSeconds);
 			}
 		}

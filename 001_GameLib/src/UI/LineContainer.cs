@@ -646,7 +646,7 @@ namespace GameLib.UI
 			spriteBatch.DrawString(mFont, mText, mRoundedPos, mColor, mRotation, mOrigin, mScale * mFontScale, SpriteEffects.None, 0);
 		}
 		
-		public void addBeforeChangeAnimation(GameLib.Animation.AnimationBase animation, Frame parent)
+		public void addBeforeChangeAnimation(GameLib.Animation.AnimationBase animation, Frame parent = null)
 		{
 			if (mBeforeChangeAnimations == null) { mBeforeChangeAnimations = new List<GameLib.Animation.AnimationBase>(); }
 			mBeforeChangeAnimations.Add(animation);
@@ -661,7 +661,7 @@ namespace GameLib.UI
 			}
 		}
 		
-		public void addAfterChangeAnimation(GameLib.Animation.AnimationBase animation, Frame parent)
+		public void addAfterChangeAnimation(GameLib.Animation.AnimationBase animation, Frame parent = null)
 		{
 			if (mAfterChangeAnimations == null) { mAfterChangeAnimations = new List<GameLib.Animation.AnimationBase>(); }
 			mAfterChangeAnimations.Add(animation);

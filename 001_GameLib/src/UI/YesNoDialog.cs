@@ -1,6 +1,5 @@
 using System;
 
-using GameLib.GameLib.UI;
 using GameLib.GamePad;
 
 using Microsoft.Xna.Framework;

@@ -7,7 +7,7 @@ using GameLib.Particle;
 using GameLib.Scene;
 
 using Kuchibi.Stones;
-using Kuchibi.Stones.Extra;
+using ExtraType = Kuchibi.Stones.Extra.ExtraType;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
@@ -426,7 +426,7 @@ namespace Kuchibi.Scene
 
 			mAnimations.add(new TimerAnimation(delay, delegate(float totalProgress) { mSoundBank.PlayCue("Stone Pop"); }));
 
-			Predef.AlphaFadeOut fade = new Predef.AlphaFadeOut(stoneSprite, FADE_DURATION, delay);
+			GameLib.Animation.Predef.AlphaFadeOut fade = new GameLib.Animation.Predef.AlphaFadeOut(stoneSprite, FADE_DURATION, delay);
 			fade.start();
 			mAnimations.add(fade);
 
@@ -450,7 +450,7 @@ namespace Kuchibi.Scene
 
 		private bool addBombSparks(BasicStone stone, float delay)
 		{
-			if (stone.Extra.isBombExtra())
+			if (Extra.isBombExtra(stone.Extra))
 			{
 				new MyParticleSource(stone.Pos, delay, delay + BOMB_EXPLOSION_DURATION, mParticleSources, new SpearParticleSpawner(SPEAR_PARTICLE_COLORS_STANDARD, this));
 

@@ -1,7 +1,5 @@
 using System;
 using GameLib.Animation;
-using GameLib.Sound;
-using GameLib.Util;
 using Kuchibi.Stones;
 using Kuchibi.Properties;
 using Microsoft.Xna.Framework;

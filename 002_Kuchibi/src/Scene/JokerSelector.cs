@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework.Input;
 using GameLib.GamePad;
 using GameLib.Particle;
 using GameLib.Scene;
-using Kuchibi.Logic;
 
 namespace Kuchibi.Scene {
     public class JokerSelector : HUD {

@@ -1,3 +1,4 @@
+using Microsoft.Xna.Framework;
 using GameLib.Animation;
 using Microsoft.Xna.Framework.Graphics;
 

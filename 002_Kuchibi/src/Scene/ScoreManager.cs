@@ -307,7 +307,7 @@ namespace Kuchibi.Scene
                 mScore = score;
                 Scale = 0;
                 pos.Y -= mBounds.Y / 2;
-                setPosInfo(pos, 0, Align.CENTERED);
+                setPosInfo(pos, 0, Align.CENTER);
                 mScoreManager = manager;
             }
 

@@ -91,9 +91,9 @@ namespace Kuchibi.Scene
                 return;
             }
 
-            // Time drains only in board phases ordered at or before FADING_PIECES, so this relies
+            // Time drains only in board phases ordered at or before COLLECT_SCORES, so this relies
             // on the enum order.
-            if (mBoard.MyBoardPhase <= Board.BoardPhase.FADING_PIECES)
+            if (mBoard.MyBoardPhase <= BoardBase.BoardPhase.COLLECT_SCORES)
             {
                 double oldTime = mTimerGame.TimeInMillis;
                 double newTime = oldTime - gameTime.ElapsedGameTime.TotalMilliseconds;

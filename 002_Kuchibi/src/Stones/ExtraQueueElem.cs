@@ -1,4 +1,3 @@
-using GameLib.Collision;
 using GameLib.Scene;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;

@@ -1,6 +1,6 @@
 using GameLib.TopScore;
 using Microsoft.Xna.Framework.Net;
-using HighscoreLists;
+using Entry = Kuchibi.HighscoreLists.Entry;
 using GameLib.IO;
 
 namespace Kuchibi.TopScore

@@ -2,16 +2,12 @@ using System.Collections.Generic;
 using GameLib;
 using GameLib.UI;
 using GameLib.Animation;
-using GameLib.Input;
-using GameLib.Sound;
 using GameLib.GamePad;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Input;
 using GameLib.Animation.Predef;
-using GameLib.Util;
-using GameLib.FileIO;
 
 namespace Kuchibi.UI
 {
@@ -68,7 +64,7 @@ namespace Kuchibi.UI
             if(!opaqueBackground)
             {
                 mPadding = DIALOG_TOP_PADDING;
-                Anchor = Anchor.Center;
+                Anchor = Anchor.CENTER;
             }
             Background = new DialogBackground(opaqueBackground,myGame);
 
@@ -149,7 +145,7 @@ namespace Kuchibi.UI
         {
             if(aButtonText != null)
             {
-                mAButton = ButtonControl.getControl(ButtonControl.Bt.ABUTTON);
+                mAButton = ButtonControl.getControl(ButtonControl.Bt.A);
                 mLines.addVertPadding(vertPaddingBeforeButtons);
                 mLines.setTextAttributes(mMyGame.SmallFont,KuchibiGame.DIALOG_STRIP_TEXT_COLOR);
                 // The A prompt goes on its own line after vertical padding. Its leading character
@@ -159,7 +155,7 @@ namespace Kuchibi.UI
 
             if(bButtonText != null)
             {
-                mBButton = ButtonControl.getControl(ButtonControl.Bt.BBUTTON);
+                mBButton = ButtonControl.getControl(ButtonControl.Bt.B);
                 // Start also works as a back button whenever a B prompt exists, and update reads
                 // it only in that case.
                 mBackButton = ButtonControl.getControl(ButtonControl.Bt.START);

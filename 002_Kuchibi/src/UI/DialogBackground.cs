@@ -10,7 +10,6 @@ using GameLib.GamePad;
 using GameLib.Scene;
 using GameLib.Animation;
 using GameLib.UI;
-using GameLib.Input;
 
 namespace Kuchibi.UI {
     /// <summary>

@@ -1,15 +1,11 @@
 using GameLib.UI;
 using GameLib.Animation;
-using GameLib.Input;
-using GameLib.Sound;
 using GameLib.GamePad;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Input;
 using GameLib.Animation.Predef;
-using GameLib.Util;
-using GameLib.FileIO;
 using Kuchibi.Properties;
 
 namespace Kuchibi.UI

@@ -31,7 +31,7 @@ namespace Kuchibi.UI
 			mClosedDelegate = closedDelegate;
 
 			mPadding = 30;
-			Anchor = Anchor.Center;
+			Anchor = Anchor.CENTER;
 			mLines.setTextAttributes(myGame.StandardFont, KuchibiGame.DIALOG_TITLE_COLOR);
 			mLines.addText(title);
 			mLines.addVertPadding(20);
@@ -64,7 +64,7 @@ namespace Kuchibi.UI
 			calcBoundsAndPositions();
 
 			// background image
-			Background = new GameLib.UI.UIBackground("Images/trial teaser screen", Color.White, Layer.Background, myGame.Content);
+			Background = new GameLib.UI.UIBackground("Images/trial teaser screen", Color.White, 0, myGame.Content);
 			// Starts one pixel above the screen and is one pixel taller than 720, so the full
 			// 1280x720 area is covered.
 			Background.setDestination(new Vector2(0, -1), new Vector2(1280, 721));
@@ -92,7 +92,7 @@ namespace Kuchibi.UI
 						Properties.Resources.fullVersionUnableToUnlockDialog_msg,
 						GameLib.UI.MessageBoxQueue.OK_BUTTON,
 						0,
-						GameLib.UI.MessageBoxQueue.Icon.Warning,
+						GameLib.UI.MessageBoxQueue.Icon.EXCLAMATION,
 						null,
 						null
 					);

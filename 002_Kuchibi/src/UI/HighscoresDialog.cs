@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Graphics;
 using GameLib.GamePad;
 using GameLib.UI;
-using Kuchibi.Rules;
 using GameLib;
 using GameLib.Animation;
 

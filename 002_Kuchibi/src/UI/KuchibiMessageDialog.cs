@@ -18,7 +18,7 @@ namespace Kuchibi.UI
 		{
 			if (!opaqueBackground)
 			{
-				Anchor = Anchor.Center;
+				Anchor = Anchor.CENTER;
 				mPadding = 240.0f;
 			}
 

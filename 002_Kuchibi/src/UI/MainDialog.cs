@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework.GamerServices;
 using GameLib.Animation;
 using GameLib.Net;
 using GameLib.UI;
-using Kuchibi.Logic;
 using Kuchibi.UI.Help;
 
 namespace Kuchibi.UI {
@@ -39,9 +38,9 @@ namespace Kuchibi.UI {
             }
             setAButtonOption(Properties.Resources.msg_select, 20f);
             calcBoundsAndPositions();
-            ((GenericAnimation)mShowAnimation.get(0)).EndDelegate = delegate(float totalProgress) {
+            ((GenericAnimation)((AnimationContainer)mShowAnimation).get(0)).EndDelegate = delegate(float totalProgress) {
                 mMyGame.GameInitComponent.showPlayerDisplay(
-                    Anchor.TOP,
+                    Anchor.TOP_CENTER,
                     mMyGame.StandardFont,
                     0.5f,
                     KuchibiGame.DIALOG_TITLE_COLOR,
@@ -66,7 +65,7 @@ namespace Kuchibi.UI {
             mMedalsDisplay.Lines.addText(" " + String.Format(Properties.Resources.mainDialogMedalDisplay_msg_bronze, medalData.getMedalCount(MedalData.Medal.BRONZE)));
             mMedalsDisplay.Lines.addBreak();
             mMedalsDisplay.Lines.addText(String.Format(Properties.Resources.mainDialogMedalDisplay_msg_total, 28));
-            mMedalsDisplay.Anchor = Anchor.BOTTOM;
+            mMedalsDisplay.Anchor = Anchor.BOTTOM_CENTER;
             mMedalsDisplay.calcBoundsAndPositions();
         }
 

@@ -31,9 +31,9 @@ namespace Kuchibi.UI
         private const string GOLD_LAYER = "gold";
         private static readonly String[] LAYERS_AS_ARRAY = { "", BRONZE_LAYER, SILVER_LAYER, GOLD_LAYER };
  		private GameLib.GamePad.ButtonControl mBButton = GameLib.GamePad.ButtonControl.getControl(GameLib.GamePad.ButtonControl.Bt.B);
-		private GameLib.GamePad.ButtonControl mBackButton = GameLib.GamePad.ButtonControl.getControl(GameLib.GamePad.ButtonControl.Bt.Back);
+		private GameLib.GamePad.ButtonControl mBackButton = GameLib.GamePad.ButtonControl.getControl(GameLib.GamePad.ButtonControl.Bt.BACK);
 		private GameLib.GamePad.ButtonControl mAButton = GameLib.GamePad.ButtonControl.getControl(GameLib.GamePad.ButtonControl.Bt.A);
-		private GameLib.GamePad.StickControl mLeftStick = GameLib.GamePad.StickControl.getControl(GameLib.GamePad.StickControl.St.Left);
+		private GameLib.GamePad.StickControl mLeftStick = GameLib.GamePad.StickControl.getControl(GameLib.GamePad.StickControl.St.LEFT);
 
         private int mCurrentSelectedIndex = 0;
         private LineContainer mMedalColumn, mDescriptionColumn, mValueColumn, mUpDownCtrl;
@@ -186,9 +186,9 @@ namespace Kuchibi.UI
                 mCurrentSelectedIndex--;
                 if (mCurrentSelectedIndex < 0)
                 { // Wrap around if going beyond the end
-                    // NONE marks the end of the category enum and gives the category count, so the
+                    // TYPE_COUNT is the category count, so the
                     // index wraps around to the last real category.
-                    mCurrentSelectedIndex = (int) MedalData.MedalType.NONE - 1;
+                    mCurrentSelectedIndex = MedalData.TYPE_COUNT - 1;
                 }
                 setDisplayTexts();
                 mMyGame.SoundBank.PlayCue("Menu Change");
@@ -196,7 +196,7 @@ namespace Kuchibi.UI
             else if (choiceChange == GameLib.GamePad.StickControl.Dir.UP)
             {
                 mCurrentSelectedIndex++;
-                if (mCurrentSelectedIndex >= (int) MedalData.MedalType.NONE)
+                if (mCurrentSelectedIndex >= MedalData.TYPE_COUNT)
                 { // Wrap around if going beyond the end
                     mCurrentSelectedIndex = 0;
                 }
@@ -425,7 +425,7 @@ namespace Kuchibi.UI
             // the start is capped at 17 so the last window stays full.
             int lineFirst = Math.Min(17, Math.Max(0, mCurrentSelectedIndex - 5));
             int lineLast = lineFirst + 11;
-            for (int i = (int)MedalData.MedalType.NONE; i > lineLast; i--)
+            for (int i = MedalData.TYPE_COUNT; i > lineLast; i--)
             { // Delete not visible elements
                 // Each category occupies two lines in every column (value row plus a threshold or
                 // spacer row), after one header line at index 0 and its padding, so category i

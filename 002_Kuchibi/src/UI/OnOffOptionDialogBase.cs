@@ -39,7 +39,7 @@ namespace Kuchibi.UI
             if (!opaqueBackground)
             {
                 mPadding = 240f;
-                Anchor = Anchor.Center;
+                Anchor = Anchor.CENTER;
             }
             Background = new DialogBackground(opaqueBackground, myGame);
             mOnText = onText;

@@ -1,9 +1,7 @@
 using System;
 using GameLib.Animation;
 using GameLib.GamePad;
-using GameLib.Sound;
 using GameLib.UI;
-using GameLib.Util;
 using Kuchibi.Properties;
 using Kuchibi.Scene;
 using Kuchibi.TopScore;
@@ -56,7 +54,7 @@ namespace Kuchibi.UI {
             mEntryPage = new KuchibiTopScoreEntry[PAGE_SIZE];
 
             mUpDownCtrl = new LineContainer();
-            mUpDownCtrl.setTextAttributes(myGame.XBoxStickArrowsUpDownFont, 0.5f, Color.White, Align.BOTTOM_RIGHT);
+            mUpDownCtrl.setTextAttributes(myGame.XBoxStickArrowsUpDownFont, 0.5f, Color.White, Align.RIGHT);
             mUpDownCtrl.addHorzPadding(5);
             mUpDownCtrl.addText("a");
             mUpDownCtrl.addBreak();
@@ -81,7 +79,7 @@ namespace Kuchibi.UI {
             // Stacks the first-page hint above the up/down hint with a 20 pixel gap, also lifting
             // it by half the height of the arrow glyph.
             yPos -= mFirstPageCtrl.Bounds.Y + 20 - myGame.XBoxStickArrowsUpDownFont.MeasureString("a").Y*0.5f;
-            mFirstPageCtrl.setPosInfo(new Vector2(1294 - 360, yPos), 0f, Align.BOTTOM_RIGHT);
+            mFirstPageCtrl.setPosInfo(new Vector2(1294 - 360, yPos), 0f, Align.RIGHT);
             mFirstPageCtrl.updatePos();
 
             mOwnPageCtrl = new LineElem();
@@ -91,7 +89,7 @@ namespace Kuchibi.UI {
             mOwnPageCtrl.updateBounds();
             // Stacks the own-rank hint 20 pixels above the first-page hint.
             yPos -= mOwnPageCtrl.Bounds.Y + 20;
-            mOwnPageCtrl.setPosInfo(new Vector2(1294 - 360, yPos), 0f, Align.BOTTOM_RIGHT);
+            mOwnPageCtrl.setPosInfo(new Vector2(1294 - 360, yPos), 0f, Align.RIGHT);
             mOwnPageCtrl.updatePos();
 
             mGamertag = mMyGame.GameInitComponent.Gamertag;

@@ -1,10 +1,9 @@
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Graphics;
 using GameLib.GamePad;
 using GameLib.UI;
 using GameLib;
-using Kuchibi.Rules;
-using Kuchibi.Backgrounds;
 using GameLib.IO;
 
 namespace Kuchibi.UI {
@@ -23,8 +22,8 @@ namespace Kuchibi.UI {
         TextElem mVolumeElem;
 
         ButtonControl mBButton = ButtonControl.getControl(ButtonControl.Bt.B);
-        ButtonControl mBackButton = ButtonControl.getControl(ButtonControl.Bt.Back);
-        StickControl mStick = StickControl.getControl(StickControl.St.Left);
+        ButtonControl mBackButton = ButtonControl.getControl(ButtonControl.Bt.BACK);
+        StickControl mStick = StickControl.getControl(StickControl.St.LEFT);
 
         public VolumeDialog(string title, float volume, bool opaqueBackground, KuchibiGame myGame)
             : base(null, myGame) {
@@ -34,7 +33,7 @@ namespace Kuchibi.UI {
             // raises itself automatically.
             if (!opaqueBackground) {
                 mPadding = 240;
-                Anchor = Anchor.AUTO_RAISE;
+                Anchor = Anchor.CENTER;
             }
 
             Background = new DialogBackground(opaqueBackground, myGame);

@@ -26,7 +26,7 @@ namespace Kuchibi.UI.Help
 				mIntroDelayTimer = new GameTimer(1.0f);
 			}
 
-			mLines.setTextAttributes(myGame.LargeFont, KuchibiGame.DIALOG_TITLE_COLOR, Align.Center);
+			mLines.setTextAttributes(myGame.LargeFont, KuchibiGame.DIALOG_TITLE_COLOR, Align.CENTER);
 			mLines.addText(new string[] { Kuchibi.Properties.Resources.controlsDialog_title });
 			mLines.addVertPadding(10.0f);
 
@@ -34,15 +34,15 @@ namespace Kuchibi.UI.Help
 			// the image changes.
 			ImageElem imgElem = new ImageElem("Images/controller", Color.White, myGame.Content);
 			imgElem.addText(Kuchibi.Properties.Resources.controlsDialog_msg_selectStone
-				, new Vector2(225.0f, 445.0f), myGame.StandardFont, 1.0f, KuchibiGame.TEXT_COLOR, Anchor.Center);
+				, new Vector2(225.0f, 445.0f), myGame.StandardFont, 1.0f, KuchibiGame.TEXT_COLOR, Anchor.CENTER);
 			imgElem.addText(Kuchibi.Properties.Resources.controlsDialog_msg_activateStone
-				, new Vector2(650.0f, 55.0f), myGame.StandardFont, 1.0f, KuchibiGame.TEXT_COLOR, Anchor.NorthWest);
+				, new Vector2(650.0f, 55.0f), myGame.StandardFont, 1.0f, KuchibiGame.TEXT_COLOR, Anchor.TOP_LEFT);
 			imgElem.addText(Kuchibi.Properties.Resources.controlsDialog_msg_pauseOptions
-				, new Vector2(500.0f, 450.0f), myGame.StandardFont, 0.7f, KuchibiGame.DIALOG_TITLE_COLOR, Anchor.Center);
+				, new Vector2(500.0f, 450.0f), myGame.StandardFont, 0.7f, KuchibiGame.DIALOG_TITLE_COLOR, Anchor.CENTER);
 			imgElem.addText(Kuchibi.Properties.Resources.controlsDialog_msg_xButtonSurvivalMode
-				, new Vector2(635.0f, 450.0f), myGame.StandardFont, 0.7f, KuchibiGame.DIALOG_TITLE_COLOR, Anchor.West);
+				, new Vector2(635.0f, 450.0f), myGame.StandardFont, 0.7f, KuchibiGame.DIALOG_TITLE_COLOR, Anchor.LEFT);
 			imgElem.addText(Kuchibi.Properties.Resources.controlsDialog_msg_xButtonScrambleMode
-				, new Vector2(635.0f, 480.0f), myGame.StandardFont, 0.7f, KuchibiGame.DIALOG_TITLE_COLOR, Anchor.West);
+				, new Vector2(635.0f, 480.0f), myGame.StandardFont, 0.7f, KuchibiGame.DIALOG_TITLE_COLOR, Anchor.LEFT);
 
 			mLines.addElem(imgElem);
 
@@ -112,7 +112,7 @@ namespace Kuchibi.UI.Help
 		private KuchibiGame mMyGame;
 		private GameTimer mIntroDelayTimer;
 		private ButtonControl mBButton = ButtonControl.getControl(ButtonControl.Bt.B);
-		private ButtonControl mBackButton = ButtonControl.getControl(ButtonControl.Bt.Back);
+		private ButtonControl mBackButton = ButtonControl.getControl(ButtonControl.Bt.BACK);
 		private bool mGameOngoing;
 		private Texture2D mStripTexture;
 	}

@@ -3,14 +3,10 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Kuchibi.UI;
-using Kuchibi.Content;
 using GameLib;
 using GameLib.IO;
 using GameLib.Scene;
 using GameLib.UI;
-using GameLib.Util;
-using GameLib.Graphics.Particle;
-using GameLib.Audio;
 
 
 namespace Kuchibi.UI.Help {
@@ -37,8 +33,8 @@ namespace Kuchibi.UI.Help {
             PresentationParameters settings = mMyGame.GraphicsDevice.PresentationParameters;
             // The target matches the back buffer's size, format and multisampling, so the credits
             // render to it at screen resolution, and it is recreated on each show.
-            mRenderTarget = new RenderTarget2D(mMyGame.GraphicsDevice, settings.BackBufferWidth, settings.BackBufferHeight, 1, 
-				settings.BackBufferFormat, settings.MultiSampleType, settings.MultiSampleQuality);
+            mRenderTarget = new RenderTarget2D(mMyGame.GraphicsDevice, settings.BackBufferWidth, settings.BackBufferHeight, false, 
+				settings.BackBufferFormat, DepthFormat.Depth24Stencil8, (int)settings.MultiSampleType, RenderTargetUsage.PreserveContents);
         }
 
 
@@ -100,7 +96,7 @@ namespace Kuchibi.UI.Help {
 
 //----------------------------------------------------------------------------------------------------
 		public CreditsDialog(KuchibiGame myGame) : base("Menu Select", myGame) {
-			mBackground = new Sprite(@"Images/Backgrounds/start screen", SCREEN_CENTER, Color.White, myGame.Content);
+			mBackground = new Sprite(@"Images/Backgrounds/start screen", GameBase.SCREEN_CENTER, Color.White, myGame.Content);
 
 			mStripTexture = myGame.Content.Load<Texture2D>("Images/hudStrips");
 

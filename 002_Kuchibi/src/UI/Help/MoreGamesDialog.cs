@@ -22,7 +22,7 @@ namespace Kuchibi.UI.Help
             mGameOngoing = gameOngoing;
             mStripTexture = mMyGame.Content.Load<Texture2D>("Images/hudStrips");
             mPadding = 72;
-            base.Anchor = GameLib.UI.Anchor.MIDDLE;
+            base.Anchor = GameLib.UI.Anchor.CENTER;
 
             // Over a running game, input is ignored for one second. This keeps the press that
             // opened the page from closing it at once.

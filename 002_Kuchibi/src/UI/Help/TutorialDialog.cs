@@ -55,7 +55,7 @@ namespace Kuchibi.UI.Help
 			HelpPage.addPage(mLines, title, text, WIDTH, true, myGame);
 			mLines.addVertPadding(20);
 			
-			mLines.setTextAttributes(mMyGame.XBoxButtonsFont, Color.White, Align.Center);
+			mLines.setTextAttributes(mMyGame.XBoxButtonsFont, Color.White, Align.CENTER);
 			// This character is drawn in the button font, so it shows a controller button icon and
 			// not the letter.
 			mLines.addText("b");

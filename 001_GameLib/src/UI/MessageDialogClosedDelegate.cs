@@ -1,0 +1,4 @@
+namespace GameLib.UI
+{
+    public delegate void MessageDialogClosedDelegate();
+}
