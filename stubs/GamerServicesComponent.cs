@@ -16,6 +16,14 @@ namespace Microsoft.Xna.Framework.GamerServices
         public GamerServicesComponent(Game game) : base(game)
         {
             VirtualController.attach();
+            // XNA 3.1's PreferMultiSampling fell back to what the adapter offers; MonoGame asks for
+            // 32 samples before any device exists, which fails where the display has no such visual.
+            GraphicsDeviceManager graphics = game.Services.GetService(typeof(IGraphicsDeviceManager)) as GraphicsDeviceManager;
+            if (graphics != null)
+                graphics.PreparingDeviceSettings += delegate(object sender, PreparingDeviceSettingsEventArgs e)
+                {
+                    e.GraphicsDeviceInformation.PresentationParameters.MultiSampleCount = 0;
+                };
         }
 
         public override void Update(GameTime gameTime)

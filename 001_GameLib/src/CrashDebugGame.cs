@@ -57,7 +57,8 @@ public class CrashDebugGame : Game {
     protected override void Draw(GameTime gameTime) {
         GraphicsDevice.Clear(Color.Black);
 
-        mSpriteBatch.Begin();
+        // XNA 3.1's default Begin() blends non-premultiplied, as the fonts are built.
+        mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
         // The whole text block is scaled by mFontZoom around the top-left origin. Nothing wraps
         // the text.
         mSpriteBatch.DrawString(mFont, mText, new Vector2(50.0f, 50.0f), Color.White, 0.0f, Vector2.Zero, mFontZoom, SpriteEffects.None, 0.0f);
