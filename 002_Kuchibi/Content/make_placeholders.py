@@ -134,25 +134,25 @@ os.makedirs("Images/Backgrounds", exist_ok=True)
 os.makedirs("Images/Boards", exist_ok=True)
 SCREEN = (1280, 720)
 TEXTURES = {
-    "white": ((16, 16), (255, 255, 255)), "stones": ((720, 720), (200, 200, 210)),
-    "stones with connectors": ((120, 540), (180, 180, 195)), "extras": ((240, 240), (230, 180, 40)),
+    "white": ((16, 16), (255, 255, 255)), "stones": ((720, 720), (70, 110, 170)),
+    "stones with connectors": ((120, 540), (90, 130, 190)), "extras": ((240, 240), (230, 180, 40)),
     "cursors": ((222, 296), (255, 90, 90)), "particles": ((148, 152), (255, 220, 120)),
     "hudStrips": ((78, 278), (25, 25, 40)), "time orbs": ((180, 60), (80, 200, 255)),
     "joker pointer": ((552, 92), (255, 120, 255)), "medals": ((81, 27), (220, 180, 60)),
     "medalsLarge": ((372, 124), (220, 180, 60)), "medalsListHighlight": ((800, 40), (255, 230, 120)),
-    "titleSafeCornerArrow": ((64, 64), (255, 255, 255)), "ui background": ((128, 128), (20, 30, 60)),
-    "ui background opaque": ((128, 128), (20, 30, 60)), "trial teaser screen": (SCREEN, (60, 20, 60)),
-    "controller": ((900, 500), (70, 70, 70)), "kuchibi title": ((600, 150), (230, 120, 40)),
-    "help": ((400, 300), (60, 80, 60)), "dalriNoLogo": ((300, 150), (200, 200, 200)),
+    "titleSafeCornerArrow": ((64, 64), (255, 255, 255)), "ui background": ((128, 128), (235, 242, 250)),
+    "ui background opaque": ((128, 128), (235, 242, 250)), "trial teaser screen": (SCREEN, (230, 215, 235)),
+    "controller": ((900, 500), (190, 195, 200)), "kuchibi title": ((600, 150), (230, 120, 40)),
+    "help": ((400, 300), (190, 215, 190)), "dalriNoLogo": ((300, 150), (200, 200, 200)),
     "moreDalriNoGames": ((800, 300), (100, 100, 160)), "braneviaDoctorLogo": ((300, 150), (150, 200, 150)),
     "dalriNoSplashScreen": ((400, 200), (240, 240, 240)), "noProfileGamerpic": ((64, 64), (128, 128, 128)),
-    "Backgrounds/start screen": (SCREEN, (30, 50, 90)),
+    "Backgrounds/start screen": (SCREEN, (214, 228, 240)),
 }
 for i in range(1, 4):
-    TEXTURES["Backgrounds/backgroundMain-%d" % i] = (SCREEN, (30 + 10 * i, 50, 100))
+    TEXTURES["Backgrounds/backgroundMain-%d" % i] = (SCREEN, (200 + 5 * i, 220, 235))
 for level in range(1, 10):
-    TEXTURES["Boards/boardLevel%d" % level] = ((736, 736), (90 + 8 * level, 70, 50))
+    TEXTURES["Boards/boardLevel%d" % level] = ((736, 736), (150 + 5 * level, 125, 95))
     for i in range(1, 4):
-        TEXTURES["Backgrounds/backgroundLevel%d-%d" % (level, i)] = (SCREEN, (20 + 12 * level, 40 + 10 * i, 80))
+        TEXTURES["Backgrounds/backgroundLevel%d-%d" % (level, i)] = (SCREEN, (150 + 8 * level, 190 + 5 * i, 210))
 for name, ((width, height), rgb) in TEXTURES.items():
     png("Images/" + name + ".png", width, height, rgb)

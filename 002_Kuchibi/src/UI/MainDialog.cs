@@ -40,7 +40,7 @@ namespace Kuchibi.UI {
             calcBoundsAndPositions();
             ((GenericAnimation)((AnimationContainer)mShowAnimation).get(0)).EndDelegate = delegate(float totalProgress) {
                 mMyGame.GameInitComponent.showPlayerDisplay(
-                    Anchor.TOP_CENTER,
+                    Anchor.TOP_RIGHT,
                     mMyGame.StandardFont,
                     0.5f,
                     KuchibiGame.DIALOG_TITLE_COLOR,
@@ -65,7 +65,7 @@ namespace Kuchibi.UI {
             mMedalsDisplay.Lines.addText(" " + String.Format(Properties.Resources.mainDialogMedalDisplay_msg_bronze, medalData.getMedalCount(MedalData.Medal.BRONZE)));
             mMedalsDisplay.Lines.addBreak();
             mMedalsDisplay.Lines.addText(String.Format(Properties.Resources.mainDialogMedalDisplay_msg_total, 28));
-            mMedalsDisplay.Anchor = Anchor.BOTTOM_CENTER;
+            mMedalsDisplay.Anchor = Anchor.BOTTOM_LEFT;
             mMedalsDisplay.calcBoundsAndPositions();
         }
 
