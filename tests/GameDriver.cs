@@ -1,0 +1,177 @@
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+using System.Threading;
+using Microsoft.Xna.Framework;
+using GameLib.UI;
+using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Storage;
+
+namespace Kuchibi.Tests
+{
+    /// <summary>
+    /// Creates the game as Program.Main does, steps its frames and presses the controller stand-in's
+    /// buttons. Saved data goes to a folder of its own, removed afterwards.
+    /// </summary>
+    public sealed class GameDriver : IDisposable
+    {
+        // MonoGame takes the first thread that uses it as its UI thread, and the GL context is
+        // current there only: every game of the test run lives on this one thread.
+        private static readonly BlockingCollection<Action> sUiQueue = new BlockingCollection<Action>();
+        private static readonly MethodInfo sRunQueuedGraphicsWork =
+            typeof(Game).Assembly.GetType("Microsoft.Xna.Framework.Threading").GetMethod("Run", BindingFlags.NonPublic | BindingFlags.Static);
+
+        static GameDriver()
+        {
+            new Thread(() =>
+            {
+                foreach (Action action in sUiQueue.GetConsumingEnumerable())
+                    action();
+            }) { IsBackground = true, Name = "game" }.Start();
+        }
+
+        /// <summary>Runs the action on the game thread and waits for it.</summary>
+        public static void OnGameThread(Action action)
+        {
+            ExceptionDispatchInfo error = null;
+            using (ManualResetEventSlim done = new ManualResetEventSlim())
+            {
+                sUiQueue.Add(() =>
+                {
+                    try { action(); }
+                    catch (Exception e) { error = ExceptionDispatchInfo.Capture(e); }
+                    finally { done.Set(); }
+                });
+                done.Wait();
+            }
+            if (error != null)
+                error.Throw();
+        }
+
+        public KuchibiGame Game;
+        public readonly string SaveFolder;
+        private MethodInfo mPumpEvents;
+        private object mPlatform;
+
+        public GameDriver(string saveFolder = null)
+        {
+            SaveFolder = saveFolder ?? Path.Combine(Path.GetTempPath(), "kuchibi-test-" + Guid.NewGuid().ToString("N"));
+            StorageDevice.RootDirectory = SaveFolder;
+            StorageDevice.Default.IsConnected = true;
+            Guide.SimulateTrialMode = true;
+            VirtualController.releaseAll();
+            OnGameThread(() =>
+            {
+                Game = new KuchibiGame();
+                mPlatform = typeof(Game).GetField("Platform", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Game);
+                mPumpEvents = mPlatform.GetType().GetMethod("SdlRunLoop", BindingFlags.NonPublic | BindingFlags.Instance);
+                Game.RunOneFrame();
+            });
+        }
+
+        /// <summary>Steps frames as the SDL run loop does: events, one tick, then the graphics work other threads queued.</summary>
+        public void Step(int frames = 1)
+        {
+            OnGameThread(() =>
+            {
+                for (int i = 0; i < frames; i++)
+                    stepOnGameThread();
+            });
+        }
+
+        private void stepOnGameThread()
+        {
+            mPumpEvents.Invoke(mPlatform, null);
+            Game.RunOneFrame();
+            sRunQueuedGraphicsWork.Invoke(null, null);
+        }
+
+        /// <summary>Steps until the condition holds; fails after maxFrames.</summary>
+        public void StepUntil(Func<bool> condition, int maxFrames = 1500, string what = "condition")
+        {
+            bool reached = false;
+            OnGameThread(() =>
+            {
+                for (int i = 0; i < maxFrames && !(reached = condition()); i++)
+                    stepOnGameThread();
+            });
+            if (!reached)
+                throw new TimeoutException("Not reached within " + maxFrames + " frames: " + what);
+        }
+
+        /// <summary>Holds the buttons for a few frames, then lets go and lets the game see the release.</summary>
+        public void Press(Buttons buttons, int holdFrames = 3)
+        {
+            VirtualController.press(buttons);
+            Step(holdFrames);
+            VirtualController.release(buttons);
+            Step(3);
+        }
+
+        public IDialog Dialog
+        {
+            get { return Game.Dialogs == null ? null : Game.Dialogs.getCurrent(); }
+        }
+
+        /// <summary>From the start: waits for "press Start", presses it, confirms the first zoom if asked, and waits for the main menu.</summary>
+        public void ToMainMenu()
+        {
+            int frame = 0;
+            StepUntil(() =>
+            {
+                // Start is held now and then until the profile has been taken.
+                if (frame++ % 20 == 0)
+                    VirtualController.press(Buttons.Start);
+                else if (frame % 20 == 5)
+                    VirtualController.release(Buttons.Start);
+                return Game.GameInitComponent.Player != null;
+            }, 2000, "profile taken");
+            VirtualController.release(Buttons.Start);
+            StepUntil(() => Dialog is Kuchibi.UI.MainDialog || zoomDefinitionShown(), 1500, "main menu or zoom");
+            if (!(Dialog is Kuchibi.UI.MainDialog))
+            {
+                // A button already down when a screen first reads it counts as held over.
+                Step(10);
+                Press(Buttons.A);
+                StepUntil(() => Dialog is Kuchibi.UI.MainDialog, 1500, "main menu");
+            }
+            // The menu's show animation runs before it takes input.
+            Step(30);
+        }
+
+        private bool zoomDefinitionShown()
+        {
+            return InitState == GameLib.GameInitComponent.MainThreadAction.SET_TITLE_SAFE_ZOOM;
+        }
+
+        /// <summary>The init component's state (protected in the library, read for the tests).</summary>
+        public GameLib.GameInitComponent.MainThreadAction InitState
+        {
+            get
+            {
+                return (GameLib.GameInitComponent.MainThreadAction)typeof(GameLib.GameInitComponent)
+                    .GetField("mMainThreadAction", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .GetValue(Game.GameInitComponent);
+            }
+        }
+
+        public void Dispose()
+        {
+            VirtualController.releaseAll();
+            OnGameThread(() => Game.Dispose());
+            try
+            {
+                Directory.Delete(SaveFolder, true);
+            }
+            catch (IOException)
+            {
+            }
+            catch (UnauthorizedAccessException)
+            {
+            }
+        }
+    }
+}
