@@ -53,6 +53,9 @@ namespace Kuchibi.Tests
 
         public KuchibiGame Game;
         public readonly string SaveFolder;
+
+        /// <summary>Set before disposing when a later game of the same test reads the saved data.</summary>
+        public bool KeepSaveFolder;
         private MethodInfo mPumpEvents;
         private object mPlatform;
 
@@ -111,6 +114,32 @@ namespace Kuchibi.Tests
             Step(3);
         }
 
+        /// <summary>Holds the left stick in a direction for a few frames, then centres it.</summary>
+        public void Stick(Vector2 direction, int holdFrames = 3)
+        {
+            VirtualController.LeftStick = direction;
+            Step(holdFrames);
+            VirtualController.LeftStick = Vector2.Zero;
+            // The stick reports a new push only once its repeat wait has passed at rest.
+            Step(30);
+        }
+
+        /// <summary>Waits until a dialog of the type is on top and its show animation has run.</summary>
+        public T WaitForDialog<T>(int maxFrames = 600) where T : class
+        {
+            StepUntil(() => Dialog is T, maxFrames, typeof(T).Name + " (on top: " + Dialog + ")");
+            Step(60);
+            return (T)(object)Dialog;
+        }
+
+        /// <summary>Moves the menu selection down by the given number of places and presses A.</summary>
+        public void Choose(int placesDown)
+        {
+            for (int i = 0; i < placesDown; i++)
+                Stick(new Vector2(0, -1));
+            Press(Buttons.A);
+        }
+
         public IDialog Dialog
         {
             get { return Game.Dialogs == null ? null : Game.Dialogs.getCurrent(); }
@@ -139,7 +168,7 @@ namespace Kuchibi.Tests
                 StepUntil(() => Dialog is Kuchibi.UI.MainDialog, 1500, "main menu");
             }
             // The menu's show animation runs before it takes input.
-            Step(30);
+            Step(60);
         }
 
         private bool zoomDefinitionShown()
@@ -162,6 +191,13 @@ namespace Kuchibi.Tests
         {
             VirtualController.releaseAll();
             OnGameThread(() => Game.Dispose());
+            // MonoGame shuts OpenAL down with the game but keeps it marked as started; XNA assumed
+            // one game a process. The next game of the test run starts it again.
+            Type soundEffect = typeof(Microsoft.Xna.Framework.Audio.SoundEffect);
+            FieldInfo state = soundEffect.GetField("_systemState", BindingFlags.NonPublic | BindingFlags.Static);
+            state.SetValue(null, Enum.ToObject(state.FieldType, 0));
+            if (KeepSaveFolder)
+                return;
             try
             {
                 Directory.Delete(SaveFolder, true);

@@ -28,6 +28,10 @@ namespace GameLib.UI
 		
 		public override void Update(GameTime gameTime)
 		{
+			// XNA skipped a component disabled earlier in the same frame (the last dialog hidden);
+			// MonoGame still calls it, so the check is made here.
+			if(!Enabled)
+				return;
 			// Input and animations pause while the game window is inactive.
 			if(((GameBase)Game).IsActive)
 			{
@@ -39,6 +43,8 @@ namespace GameLib.UI
 		
 		public override void Draw(GameTime gameTime)
 		{
+			if(!Visible)
+				return;
 			IDialog current = mDialogStack.Peek();
 			current.preDraw();
 			// SaveState restores the device state the other components rely on.

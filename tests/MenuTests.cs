@@ -1,0 +1,102 @@
+using System.IO;
+using GameLib;
+using Kuchibi.UI;
+using Kuchibi.UI.Help;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+namespace Kuchibi.Tests
+{
+    /// <summary>The start and the menus, driven from the program's start through the controller stand-in.</summary>
+    public class MenuTests
+    {
+        private const int START_GAME = 0, RECORDS = 1, HELP = 2, OPTIONS = 3;
+
+        [Fact]
+        public void ZoomDefinedAtFirstStartIsSavedAndNotAskedAgain()
+        {
+            string folder;
+            using (GameDriver first = new GameDriver())
+            {
+                first.StepUntil(() => first.InitState == GameInitComponent.MainThreadAction.DETECT_PLAYER, 2000, "press Start");
+                first.Press(Buttons.Start);
+                first.StepUntil(() => first.InitState == GameInitComponent.MainThreadAction.SET_TITLE_SAFE_ZOOM, 600, "zoom definition");
+                first.Step(10);
+                // The definition starts at the smallest picture; up enlarges it one step at a time.
+                first.Stick(new Vector2(0, 1));
+                first.Stick(new Vector2(0, 1));
+                first.Press(Buttons.A);
+                first.WaitForDialog<MainDialog>();
+                Assert.Equal(GameInitComponent.MAX_TITLE_SAFE_ZOOM - 2, first.Game.GameInitComponent.OptionsData.TitleSafeZoomFactor);
+                first.KeepSaveFolder = true;
+                folder = first.SaveFolder;
+            }
+            using (GameDriver second = new GameDriver(folder))
+            {
+                second.ToMainMenu();
+                Assert.Equal(GameInitComponent.MAX_TITLE_SAFE_ZOOM - 2, second.Game.GameInitComponent.OptionsData.TitleSafeZoomFactor);
+            }
+        }
+
+        [Fact]
+        public void BackOnMainMenuReturnsToPressStart()
+        {
+            using (GameDriver driver = new GameDriver())
+            {
+                driver.ToMainMenu();
+                driver.Press(Buttons.Back);
+                driver.StepUntil(() => driver.InitState == GameInitComponent.MainThreadAction.DETECT_PLAYER, 600, "press Start again");
+                Assert.Equal(Phase.START, driver.Game.Phase);
+                Assert.Null(driver.Dialog);
+            }
+        }
+
+        [Fact]
+        public void OptionsAreAppliedAndSaved()
+        {
+            string folder;
+            using (GameDriver first = new GameDriver())
+            {
+                first.ToMainMenu();
+                first.Choose(OPTIONS);
+                first.WaitForDialog<OptionsDialog>();
+                // Sound volume: one step down from the default, heard at once.
+                first.Press(Buttons.A);
+                first.WaitForDialog<VolumeDialog.SoundFX>();
+                first.Stick(new Vector2(-1, 0));
+                Assert.Equal(Util.volumeIndexToValue(5), first.Game.Background.SoundFXVolume);
+                first.Press(Buttons.B);
+                first.WaitForDialog<OptionsDialog>();
+                // Vibration off and colour-blind mode on, each kept when its dialog closes.
+                first.Choose(2);
+                first.WaitForDialog<VibrationDialog>();
+                first.Stick(new Vector2(1, 0));
+                first.Press(Buttons.B);
+                first.WaitForDialog<OptionsDialog>();
+                first.Choose(2);
+                first.WaitForDialog<ColorBlindDialog>();
+                first.Stick(new Vector2(1, 0));
+                first.Press(Buttons.B);
+                first.WaitForDialog<OptionsDialog>();
+                Assert.False(first.Game.SaveGame.VibrationActive);
+                Assert.True(first.Game.SaveGame.ColorBlindActive);
+                // Tell a friend opens the Guide's message screen.
+                first.Choose(1);
+                first.StepUntil(() => Guide.IsVisible, 120, "compose message");
+                first.StepUntil(() => !first.Game.SaveWorker.isSavingActive(), 300, "saved");
+                first.KeepSaveFolder = true;
+                folder = first.SaveFolder;
+            }
+            using (GameDriver second = new GameDriver(folder))
+            {
+                second.ToMainMenu();
+                Assert.Equal(Util.volumeIndexToValue(5), second.Game.SaveGame.SoundFXVolume);
+                Assert.Equal(Util.volumeIndexToValue(5), second.Game.Background.SoundFXVolume);
+                Assert.False(second.Game.SaveGame.VibrationActive);
+                Assert.True(second.Game.SaveGame.ColorBlindActive);
+            }
+        }
+    }
+}
