@@ -140,6 +140,14 @@ namespace Kuchibi.Tests
             Press(Buttons.A);
         }
 
+        /// <summary>Selects a menu entry by its place (the menu's own setSelectedChoice) and presses A.</summary>
+        public void Select(int index)
+        {
+            OnGameThread(() => ((Kuchibi.UI.Dialog)Dialog).setSelectedChoice(index));
+            Step(30);
+            Press(Buttons.A);
+        }
+
         public IDialog Dialog
         {
             get { return Game.Dialogs == null ? null : Game.Dialogs.getCurrent(); }

@@ -98,5 +98,105 @@ namespace Kuchibi.Tests
                 Assert.True(second.Game.SaveGame.ColorBlindActive);
             }
         }
+
+        [Fact]
+        public void HelpShowsHowToPlayPagesControlsCreditsAndMoreGames()
+        {
+            using (GameDriver driver = new GameDriver())
+            {
+                driver.ToMainMenu();
+                driver.Select(HELP);
+                driver.WaitForDialog<HelpDialog>();
+                driver.Select(0);
+                driver.WaitForDialog<HowToPlayDialog>();
+                driver.Select(0);
+                HelpPage page = driver.WaitForDialog<HelpPage>();
+                // The basics have seven numbered pages in the resources; right turns to the next.
+                Assert.Equal(7, page.PageCount);
+                driver.Stick(new Vector2(1, 0));
+                Assert.Equal(1, typeof(GameLib.UI.PagedDialog).GetField("mCurrentPageIndex",
+                    System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(page));
+                driver.Press(Buttons.B);
+                driver.WaitForDialog<HowToPlayDialog>();
+                driver.Press(Buttons.B);
+                driver.WaitForDialog<HelpDialog>();
+                driver.Select(1);
+                driver.WaitForDialog<ControlsDialog>();
+                driver.Press(Buttons.B);
+                driver.WaitForDialog<HelpDialog>();
+                // The credits scroll through their fade effect, drawn into a render target.
+                driver.Select(2);
+                driver.WaitForDialog<CreditsDialog>();
+                driver.Step(60);
+                driver.Press(Buttons.B);
+                driver.WaitForDialog<HelpDialog>();
+                driver.Select(3);
+                driver.WaitForDialog<MoreGamesDialog>();
+                driver.Press(Buttons.B);
+                driver.WaitForDialog<HelpDialog>();
+            }
+        }
+
+        [Fact]
+        public void RecordsOfferTheTeaserInTrialAndTheListsInTheFullGame()
+        {
+            using (GameDriver driver = new GameDriver())
+            {
+                driver.ToMainMenu();
+                driver.Select(RECORDS);
+                driver.WaitForDialog<HighscoresAndMedalsDialog>();
+                driver.Select(0);
+                driver.WaitForDialog<MedalsDialog>();
+                driver.Press(Buttons.B);
+                driver.WaitForDialog<HighscoresAndMedalsDialog>();
+                // In the trial, top scores open the teaser; its unlock asks the marketplace, which
+                // sells nothing here.
+                driver.Select(1);
+                driver.WaitForDialog<FullVersionTeaserDialog>();
+                VirtualController.press(Buttons.X);
+                driver.StepUntil(() => Guide.IsVisible, 60, "marketplace");
+                VirtualController.release(Buttons.X);
+                driver.WaitForDialog<HighscoresAndMedalsDialog>();
+                Assert.True(Guide.IsTrialMode);
+                driver.Select(2);
+                driver.WaitForDialog<FullVersionTeaserDialog>();
+                driver.Press(Buttons.B);
+                driver.WaitForDialog<HighscoresAndMedalsDialog>();
+                // The full game (a test's own call) opens the lists.
+                Guide.SimulateTrialMode = false;
+                try
+                {
+                    driver.Select(1);
+                    driver.WaitForDialog<TopScoresDialog>();
+                    driver.Press(Buttons.B);
+                    driver.WaitForDialog<HighscoresAndMedalsDialog>();
+                    driver.Select(2);
+                    driver.WaitForDialog<HighscoresDialog>();
+                }
+                finally
+                {
+                    Guide.SimulateTrialMode = true;
+                }
+            }
+        }
+
+        [Fact]
+        public void QuitAsksThenExitsAfterSaving()
+        {
+            using (GameDriver driver = new GameDriver())
+            {
+                bool exiting = false;
+                driver.Game.Exiting += delegate { exiting = true; };
+                driver.ToMainMenu();
+                driver.Select(5);
+                driver.WaitForDialog<KuchibiYesNoDialog>();
+                driver.Press(Buttons.A);
+                driver.StepUntil(() => exiting, 600, "game exits");
+                Assert.False(driver.Game.SaveWorker.isSavingActive());
+                Assert.Equal(OnlineDataSyncManager_State_Stopped, driver.Game.TopScoreManager.MyState);
+            }
+        }
+
+        private const GameLib.Net.OnlineDataSyncManager.State OnlineDataSyncManager_State_Stopped = GameLib.Net.OnlineDataSyncManager.State.STOPPED;
     }
 }

@@ -23,9 +23,11 @@ namespace Kuchibi.UI {
         #region non-static fields
         /// <summary>
         /// Current page per score list index, so each list keeps its own page while switching
-        /// between lists; the size must cover every index that mScoreListIndex can take.
+        /// between lists; the size must cover every index that mScoreListIndex can take. Twelve
+        /// slots, one per score list index; an index of 12 or more would throw. Created with the
+        /// field, because the base constructor already fills the page.
         /// </summary>
-        private int[] mPageNumber;
+        private int[] mPageNumber = new int[12];
         private String mGamertag;
         private bool mHasCurrentGamerScoreInList;
         private bool mHasMoreThanOnePage;
@@ -40,18 +42,15 @@ namespace Kuchibi.UI {
         #endregion
         #region non-static fields
 
-        private KuchibiTopScoreEntry[] mEntryPage;
+        private KuchibiTopScoreEntry[] mEntryPage = new KuchibiTopScoreEntry[PAGE_SIZE];
         #endregion
 
         #region constructors
         public TopScoresDialog(KuchibiGame myGame)
             : base(myGame) {
 
-            // Twelve slots, one per score list index; an index of 12 or more would throw here.
-            mPageNumber = new int[12];
             mXButton = ButtonControl.getControl(ButtonControl.Bt.X);
             mYButton = ButtonControl.getControl(ButtonControl.Bt.Y);
-            mEntryPage = new KuchibiTopScoreEntry[PAGE_SIZE];
 
             mUpDownCtrl = new LineContainer();
             mUpDownCtrl.setTextAttributes(myGame.XBoxStickArrowsUpDownFont, 0.5f, Color.White, Align.RIGHT);
