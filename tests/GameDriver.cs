@@ -148,6 +148,61 @@ namespace Kuchibi.Tests
             Press(Buttons.A);
         }
 
+        /// <summary>From the main menu: Start Game, the mode (a new game where one is saved), the difficulty, then the messages that open play are closed.</summary>
+        public BoardBase StartGame(Mode mode, GameDataBase.Difficulty difficulty)
+        {
+            Select(0);
+            StepUntil(() => Dialog is Kuchibi.UI.KuchibiYesNoDialog || Dialog is Kuchibi.UI.GameModeDialog, 600, "mode choice");
+            Step(60);
+            if (Dialog is Kuchibi.UI.KuchibiYesNoDialog)
+                Press(Buttons.B); // first visit: "no" leads to the mode choice
+            WaitForDialog<Kuchibi.UI.GameModeDialog>();
+            Select((int)mode);
+            StepUntil(() => Dialog is Kuchibi.UI.KuchibiYesNoDialog || Dialog is Kuchibi.UI.DifficultyDialog, 600, "difficulty");
+            Step(60);
+            if (Dialog is Kuchibi.UI.KuchibiYesNoDialog)
+                Press(Buttons.B); // a saved game of the mode: start a new one
+            WaitForDialog<Kuchibi.UI.DifficultyDialog>();
+            Select((int)difficulty);
+            StepUntil(() => Game.Phase == Phase.PLAY, 600, "play");
+            CloseMessages();
+            return Game.getBoard();
+        }
+
+        /// <summary>Closes the tutorial and help messages with A until play has gone on for two seconds without one.</summary>
+        public void CloseMessages()
+        {
+            int quietFrames = 0;
+            for (int i = 0; i < 3000 && quietFrames < 120; i++)
+            {
+                Step();
+                if (Dialog != null)
+                {
+                    Step(60);
+                    Press(Buttons.A);
+                    quietFrames = 0;
+                }
+                else if (Game.getBoard().MyBoardPhase == BoardBase.BoardPhase.PLAY && !Game.isPaused())
+                    quietFrames++;
+                else
+                    quietFrames = 0;
+            }
+            if (quietFrames < 120)
+                throw new TimeoutException("play does not settle: " + Dialog);
+        }
+
+        /// <summary>A protected or private field of an object of the game, read for the tests.</summary>
+        public static T Field<T>(object target, string name)
+        {
+            for (Type type = target.GetType(); type != null; type = type.BaseType)
+            {
+                FieldInfo field = type.GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
+                if (field != null)
+                    return (T)field.GetValue(target);
+            }
+            throw new MissingFieldException(target.GetType().Name, name);
+        }
+
         public IDialog Dialog
         {
             get { return Game.Dialogs == null ? null : Game.Dialogs.getCurrent(); }
