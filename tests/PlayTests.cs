@@ -47,5 +47,97 @@ namespace Kuchibi.Tests
                 Assert.Equal(0, driver.Game.TopScores.indexOf(3, Environment.UserName));
             }
         }
+
+        [Fact]
+        public void MarathonMovesTheCursorFlipsPausesAndContinuesTheSavedGame()
+        {
+            using (GameDriver driver = new GameDriver())
+            {
+                driver.ToMainMenu();
+                BoardMarathon board = (BoardMarathon)driver.StartGame(Mode.MARATHON, GameDataBase.Difficulty.EASY);
+                Point start = GameDriver.Field<Point>(board, "mCurrent");
+                driver.Stick(new Vector2(1, 0));
+                Point cursor = GameDriver.Field<Point>(board, "mCurrent");
+                Assert.Equal(new Point(start.X + 1, start.Y), cursor);
+
+                // A straight stone under the cursor turns between horizontal and vertical.
+                BasicStone[,] stones = GameDriver.Field<BasicStone[,]>(board, "mStones");
+                StraightStone straight = null;
+                GameDriver.OnGameThread(() =>
+                {
+                    straight = new StraightStone(true, cursor, -1, 0, stones, driver.Game);
+                    stones[cursor.X, cursor.Y] = straight;
+                });
+                driver.Press(Buttons.A);
+                Assert.False(straight.Horizontal);
+                driver.StepUntil(() => board.MyBoardPhase == BoardBase.BoardPhase.PLAY, 1200, "turn over");
+                driver.CloseMessages();
+
+                // Start pauses; back to the main menu saves the game first.
+                driver.Press(Buttons.Start);
+                driver.WaitForDialog<PauseDialog>();
+                Assert.True(driver.Game.isPaused());
+                driver.Select(0);
+                driver.WaitForDialog<KuchibiConfirmDialog>();
+                driver.Press(Buttons.A);
+                driver.WaitForDialog<MainDialog>();
+                Assert.NotNull(driver.Game.SaveGame.getGameData());
+
+                // Starting a marathon again offers the saved game.
+                driver.Select(0);
+                driver.WaitForDialog<GameModeDialog>();
+                driver.Select((int)Mode.MARATHON);
+                driver.WaitForDialog<KuchibiYesNoDialog>();
+                driver.Press(Buttons.A);
+                driver.StepUntil(() => driver.Game.Phase == Phase.PLAY, 600, "continued");
+                Assert.Equal(GameDataBase.Difficulty.EASY, driver.Game.SaveGame.getGameData().GameDifficulty);
+            }
+        }
+
+        [Fact]
+        public void SurvivalXSurrendersTheLevelAndAFullBoardEndsTheGame()
+        {
+            using (GameDriver driver = new GameDriver())
+            {
+                driver.ToMainMenu();
+                BoardSurvival board = (BoardSurvival)driver.StartGame(Mode.SURVIVAL, GameDataBase.Difficulty.EASY);
+                BasicStone[,] stones = GameDriver.Field<BasicStone[,]>(board, "mStones");
+                GameDataBase data = driver.Game.SaveGame.getGameData();
+                // With a cell free, X locks the stones left and goes on to the next level.
+                GameDriver.OnGameThread(() => stones[0, 0] = null);
+                int level = data.getActualLevel();
+                driver.Press(Buttons.X);
+                Assert.Equal(level + 1, data.getActualLevel());
+                Assert.True(stones[4, 4] == null || stones[4, 4].IsLocked);
+                driver.StepUntil(() => board.MyBoardPhase == BoardBase.BoardPhase.PLAY, 1200, "next level");
+                driver.CloseMessages();
+                // With no cell free, X ends the game.
+                GameDriver.OnGameThread(() =>
+                {
+                    for (int x = 0; x < BoardBase.BOARD_SIZE; x++)
+                        for (int y = 0; y < BoardBase.BOARD_SIZE; y++)
+                            if (stones[x, y] == null)
+                                stones[x, y] = new StraightStone(true, new Point(x, y), -1, 0, stones, driver.Game);
+                });
+                driver.Press(Buttons.X);
+                Assert.Equal(BoardBase.BoardPhase.GAME_OVER, board.MyBoardPhase);
+            }
+        }
+
+        [Fact]
+        public void ScrambleXDropsTheNextStoneAtOnce()
+        {
+            using (GameDriver driver = new GameDriver())
+            {
+                driver.ToMainMenu();
+                BoardScramble board = (BoardScramble)driver.StartGame(Mode.SCRAMBLE, GameDataBase.Difficulty.EASY);
+                object manager = GameDriver.Field<object>(board, "mScrambleManager");
+                driver.StepUntil(() => GameDriver.Field<object>(manager, "mPhase").ToString() == "WAIT_FOR_DROP", 600, "waiting stone");
+                float timeLeft = GameDriver.Field<float>(manager, "mTimeUntilDrop");
+                Assert.True(timeLeft > 0.5f);
+                driver.Press(Buttons.X, 2);
+                Assert.Equal("DROP", GameDriver.Field<object>(manager, "mPhase").ToString());
+            }
+        }
     }
 }
