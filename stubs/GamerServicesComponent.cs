@@ -76,7 +76,8 @@ namespace Microsoft.Xna.Framework.GamerServices
             return sFunctions[name] = NativeLibrary.GetExport(library, name);
         }
 
-        internal static void attach()
+        /// <summary>Plugs the pad in (done when the game starts); a test may unplug it with detach.</summary>
+        public static void attach()
         {
             if (sJoystick != IntPtr.Zero)
                 return;
@@ -87,7 +88,7 @@ namespace Microsoft.Xna.Framework.GamerServices
                 sJoystick = open(index);
         }
 
-        internal static void detach()
+        public static void detach()
         {
             if (sJoystick == IntPtr.Zero)
                 return;

@@ -4,6 +4,7 @@ using Kuchibi.UI;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Storage;
 using Xunit;
 
 namespace Kuchibi.Tests
@@ -137,6 +138,115 @@ namespace Kuchibi.Tests
                 Assert.True(timeLeft > 0.5f);
                 driver.Press(Buttons.X, 2);
                 Assert.Equal("DROP", GameDriver.Field<object>(manager, "mPhase").ToString());
+            }
+        }
+
+        [Fact]
+        public void UnpluggedPadPausesPlayUntilItIsBack()
+        {
+            using (GameDriver driver = new GameDriver())
+            {
+                driver.ToMainMenu();
+                driver.StartGame(Mode.TIMER, GameDataBase.Difficulty.EASY);
+                GameDataTimer data = (GameDataTimer)driver.Game.SaveGame.getGameData();
+                GameDriver.OnGameThread(VirtualController.detach);
+                driver.Step(5);
+                Assert.True(driver.Game.isPaused());
+                double time = data.TimeInMillis;
+                driver.Step(30);
+                Assert.Equal(time, data.TimeInMillis);
+                GameDriver.OnGameThread(VirtualController.attach);
+                driver.Step(5);
+                Assert.False(driver.Game.isPaused());
+                driver.Step(30);
+                Assert.True(data.TimeInMillis < time);
+            }
+        }
+
+        [Fact]
+        public void DisconnectedSaveDeviceAsksAndPlayGoesOnWithoutSaving()
+        {
+            using (GameDriver driver = new GameDriver())
+            {
+                driver.ToMainMenu();
+                driver.StartGame(Mode.MARATHON, GameDataBase.Difficulty.EASY);
+                try
+                {
+                    StorageDevice.Default.IsConnected = false;
+                    Guide.NextMessageBoxAnswer = 1; // "disconnected": do not choose another device
+                    driver.Game.SaveWorker.addSaveClient(driver.Game.SaveGame);
+                    driver.StepUntil(() => Guide.LastMessageBoxTitle == driver.Game.getResourceText("saveWorker_dialog1_title_deviceDisconnected")
+                        && Guide.NextMessageBoxAnswer == null, 300, "device disconnected message");
+                    Guide.NextMessageBoxAnswer = 0; // "really play without saving?": yes
+                    driver.StepUntil(() => driver.Game.SaveWorker.StorageDevice == null, 300, "playing without saving");
+                    Assert.Equal(driver.Game.getResourceText("saveWorker_dialog2_title_reallyPlayWithoutSaving"), Guide.LastMessageBoxTitle);
+                    driver.StepUntil(() => !driver.Game.SaveWorker.isSavingActive() && !driver.Game.GameInitComponent.Enabled, 300, "saving dropped");
+                    driver.Step(10);
+                    Assert.False(driver.Game.isPaused());
+                    Assert.True(driver.Game.getBoard().Enabled);
+                }
+                finally
+                {
+                    StorageDevice.Default.IsConnected = true;
+                    Guide.NextMessageBoxAnswer = null;
+                }
+            }
+        }
+
+        [Fact]
+        public void TrialStopsAboveLevelTwoWithTheTeaser()
+        {
+            using (GameDriver driver = new GameDriver())
+            {
+                driver.ToMainMenu();
+                driver.StartGame(Mode.MARATHON, GameDataBase.Difficulty.EASY);
+                GameDataBase data = driver.Game.SaveGame.getGameData();
+                GameDriver.OnGameThread(() => { data.advanceToNextLevel(); data.advanceToNextLevel(); });
+                driver.WaitForDialog<FullVersionTeaserDialog>();
+                Assert.True(driver.Game.isPaused());
+                // Its second choice goes back to the main menu, past the auto-save notice.
+                driver.Press(Buttons.B);
+                driver.WaitForDialog<KuchibiConfirmDialog>();
+                driver.Press(Buttons.A);
+                driver.WaitForDialog<MainDialog>();
+            }
+        }
+
+        [Fact]
+        public void MedalReplayPlaysTheRecordedMoveBack()
+        {
+            using (GameDriver driver = new GameDriver())
+            {
+                driver.ToMainMenu();
+                BoardMarathon board = (BoardMarathon)driver.StartGame(Mode.MARATHON, GameDataBase.Difficulty.EASY);
+                GameLib.IO.TypedMemoryWriter recording = GameDriver.Field<GameLib.IO.TypedMemoryWriter>(board, "mReplayDataWriter");
+                driver.Stick(new Vector2(0, 1));
+                Point flipped = GameDriver.Field<Point>(board, "mCurrent");
+                driver.Press(Buttons.A);
+                byte[] replay = recording.toArray();
+                driver.StepUntil(() => board.MyBoardPhase == BoardBase.BoardPhase.PLAY, 1200, "turn over");
+                driver.CloseMessages();
+                driver.Press(Buttons.Start);
+                driver.WaitForDialog<PauseDialog>();
+                driver.Select(0);
+                driver.WaitForDialog<KuchibiConfirmDialog>();
+                driver.Press(Buttons.A);
+                driver.WaitForDialog<MainDialog>();
+
+                // The recorded turn becomes the replay of the first medal; A on it in the medals list plays it.
+                GameDriver.Field<byte[][]>(driver.Game.SaveGame.MedalData, "mReplayData")[0] = replay;
+                driver.Select(1);
+                driver.WaitForDialog<HighscoresAndMedalsDialog>();
+                driver.Select(0);
+                driver.WaitForDialog<MedalsDialog>();
+                driver.Press(Buttons.A);
+                driver.StepUntil(() => driver.Game.Phase == Phase.REPLAY, 300, "replay");
+                BoardBase replayBoard = driver.Game.getBoard();
+                driver.StepUntil(() => GameDriver.Field<Point>(replayBoard, "mCurrent") == flipped, 1200, "cursor walks to the recorded move");
+                // B ends the replay.
+                driver.Step(30);
+                driver.Press(Buttons.B);
+                driver.StepUntil(() => driver.Game.Phase == Phase.MAIN_MENU, 300, "back to the menu");
             }
         }
     }
