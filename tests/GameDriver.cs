@@ -56,8 +56,6 @@ namespace Kuchibi.Tests
 
         /// <summary>Set before disposing when a later game of the same test reads the saved data.</summary>
         public bool KeepSaveFolder;
-        private MethodInfo mPumpEvents;
-        private object mPlatform;
 
         public GameDriver(string saveFolder = null)
         {
@@ -69,8 +67,6 @@ namespace Kuchibi.Tests
             OnGameThread(() =>
             {
                 Game = new KuchibiGame();
-                mPlatform = typeof(Game).GetField("Platform", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Game);
-                mPumpEvents = mPlatform.GetType().GetMethod("SdlRunLoop", BindingFlags.NonPublic | BindingFlags.Instance);
                 Game.RunOneFrame();
             });
         }
@@ -87,8 +83,15 @@ namespace Kuchibi.Tests
 
         private void stepOnGameThread()
         {
-            mPumpEvents.Invoke(mPlatform, null);
-            Game.RunOneFrame();
+            StepOnGameThread(Game);
+        }
+
+        /// <summary>One frame of any game, on the game thread.</summary>
+        public static void StepOnGameThread(Game game)
+        {
+            object platform = typeof(Game).GetField("Platform", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game);
+            platform.GetType().GetMethod("SdlRunLoop", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(platform, null);
+            game.RunOneFrame();
             sRunQueuedGraphicsWork.Invoke(null, null);
         }
 
@@ -250,15 +253,21 @@ namespace Kuchibi.Tests
             }
         }
 
-        public void Dispose()
+        /// <summary>Disposes a game on the game thread so that the next one of the test run can start.</summary>
+        public static void DisposeGame(Game game)
         {
-            VirtualController.releaseAll();
-            OnGameThread(() => Game.Dispose());
+            OnGameThread(() => game.Dispose());
             // MonoGame shuts OpenAL down with the game but keeps it marked as started; XNA assumed
             // one game a process. The next game of the test run starts it again.
             Type soundEffect = typeof(Microsoft.Xna.Framework.Audio.SoundEffect);
             FieldInfo state = soundEffect.GetField("_systemState", BindingFlags.NonPublic | BindingFlags.Static);
             state.SetValue(null, Enum.ToObject(state.FieldType, 0));
+        }
+
+        public void Dispose()
+        {
+            VirtualController.releaseAll();
+            DisposeGame(Game);
             if (KeepSaveFolder)
                 return;
             try

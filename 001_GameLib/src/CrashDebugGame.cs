@@ -33,6 +33,8 @@ public class CrashDebugGame : Game {
         gdm.PreferredBackBufferWidth = 1280;
         gdm.PreferredBackBufferHeight = 720;
         Content.RootDirectory = "Content";
+        // Gamer services bring player one's controller, whose BACK ends this screen.
+        Components.Add(new GamerServicesComponent(this));
     }
     #endregion
 
