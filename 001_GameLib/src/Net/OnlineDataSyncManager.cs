@@ -216,6 +216,21 @@ namespace GameLib.Net
             }
         }
 
+        /// <summary>
+        /// A manager disposed with its game leaves the session without waiting for a transfer.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (mSession != null)
+            {
+                mSession.Dispose();
+                mSession = null;
+            }
+            exitWorker();
+            mState = State.STOPPED;
+            base.Dispose(disposing);
+        }
+
         private void exitWorker()
         {
             if (mWorker != null)
