@@ -172,6 +172,19 @@ namespace Kuchibi.Tests
             return Game.getBoard();
         }
 
+        /// <summary>Start opens the pause menu; its first entry goes back to the main menu past the auto-save notice.</summary>
+        public void PauseAndGoBackToMainMenu()
+        {
+            Press(Buttons.Start);
+            WaitForDialog<Kuchibi.UI.PauseDialog>();
+            if (!Game.isPaused())
+                throw new InvalidOperationException("the pause menu did not pause the game");
+            Select(0);
+            WaitForDialog<Kuchibi.UI.KuchibiConfirmDialog>();
+            Press(Buttons.A);
+            WaitForDialog<Kuchibi.UI.MainDialog>();
+        }
+
         /// <summary>Closes the tutorial and help messages with A until play has gone on for two seconds without one.</summary>
         public void CloseMessages()
         {
@@ -267,6 +280,10 @@ namespace Kuchibi.Tests
         public void Dispose()
         {
             VirtualController.releaseAll();
+            // The init component stays subscribed to the static SignedOut event; XNA ran one game
+            // a process, so the next game of the test run must not reach this one through it.
+            SignedInGamer.SignedOut -= (EventHandler<SignedOutEventArgs>)Delegate.CreateDelegate(typeof(EventHandler<SignedOutEventArgs>),
+                Game.GameInitComponent, typeof(GameLib.GameInitComponent).GetMethod("receiveSignedOutEvent", BindingFlags.NonPublic | BindingFlags.Instance));
             DisposeGame(Game);
             if (KeepSaveFolder)
                 return;

@@ -54,6 +54,21 @@ namespace Kuchibi.Tests
         }
 
         [Fact]
+        public void SignOutReturnsToPressStartAndStartSignsInAgain()
+        {
+            using (GameDriver driver = new GameDriver())
+            {
+                driver.ToMainMenu();
+                GameDriver.OnGameThread(() => SignedInGamer.SignOut());
+                driver.StepUntil(() => driver.InitState == GameInitComponent.MainThreadAction.DETECT_PLAYER, 600, "press Start again");
+                Assert.Null(SignedInGamer.SignedInGamers[PlayerIndex.One]);
+                // Start without a profile opens the Guide's sign-in, which signs the profile in again.
+                driver.ToMainMenu();
+                Assert.Equal(System.Environment.UserName, driver.Game.GameInitComponent.Gamertag);
+            }
+        }
+
+        [Fact]
         public void OptionsAreAppliedAndSaved()
         {
             string folder;

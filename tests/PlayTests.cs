@@ -75,13 +75,7 @@ namespace Kuchibi.Tests
                 driver.CloseMessages();
 
                 // Start pauses; back to the main menu saves the game first.
-                driver.Press(Buttons.Start);
-                driver.WaitForDialog<PauseDialog>();
-                Assert.True(driver.Game.isPaused());
-                driver.Select(0);
-                driver.WaitForDialog<KuchibiConfirmDialog>();
-                driver.Press(Buttons.A);
-                driver.WaitForDialog<MainDialog>();
+                driver.PauseAndGoBackToMainMenu();
                 Assert.NotNull(driver.Game.SaveGame.getGameData());
 
                 // Starting a marathon again offers the saved game.
@@ -226,12 +220,7 @@ namespace Kuchibi.Tests
                 byte[] replay = recording.toArray();
                 driver.StepUntil(() => board.MyBoardPhase == BoardBase.BoardPhase.PLAY, 1200, "turn over");
                 driver.CloseMessages();
-                driver.Press(Buttons.Start);
-                driver.WaitForDialog<PauseDialog>();
-                driver.Select(0);
-                driver.WaitForDialog<KuchibiConfirmDialog>();
-                driver.Press(Buttons.A);
-                driver.WaitForDialog<MainDialog>();
+                driver.PauseAndGoBackToMainMenu();
 
                 // The recorded turn becomes the replay of the first medal; A on it in the medals list plays it.
                 GameDriver.Field<byte[][]>(driver.Game.SaveGame.MedalData, "mReplayData")[0] = replay;
