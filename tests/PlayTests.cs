@@ -238,5 +238,143 @@ namespace Kuchibi.Tests
                 driver.StepUntil(() => driver.Game.Phase == Phase.MAIN_MENU, 300, "back to the menu");
             }
         }
+
+        private static long medalValue(MedalData medals, MedalData.MedalType type)
+        {
+            int i = 0;
+            foreach (MedalData.MedalInfo info in medals)
+                if (i++ == (int)type)
+                    return info.mValue;
+            throw new ArgumentException(type.ToString());
+        }
+
+        /// <summary>Puts stones on the board, then flips the one at the cursor and waits for the turn to end.</summary>
+        private static void flipAt(GameDriver driver, BoardBase board, int x, int y, Func<BasicStone[,], KuchibiGame, (int, int, BasicStone)[]> stones)
+        {
+            BasicStone[,] field = GameDriver.Field<BasicStone[,]>(board, "mStones");
+            GameDriver.OnGameThread(() =>
+            {
+                foreach ((int sx, int sy, BasicStone stone) in stones(field, driver.Game))
+                    field[sx, sy] = stone;
+                typeof(BoardBase).GetField("mCurrent", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(board, new Point(x, y));
+            });
+            driver.Press(Buttons.A);
+            Assert.Equal(BoardBase.BoardPhase.COLLECT_SCORES, board.MyBoardPhase);
+            driver.StepUntil(() => board.MyBoardPhase == BoardBase.BoardPhase.PLAY, 1200, "turn over");
+            driver.CloseMessages();
+        }
+
+        private static CornerStone corner(BasicStone[,] stones, KuchibiGame game, int x, int y, double seed)
+        {
+            return new CornerStone(new Point(x, y), seed, -1, 0, stones, game);
+        }
+
+        private static StraightStone straight(BasicStone[,] stones, KuchibiGame game, int x, int y, bool horizontal)
+        {
+            return new StraightStone(horizontal, new Point(x, y), -1, 0, stones, game);
+        }
+
+        [Fact]
+        public void LoopsStreaksAndKuchibisIgniteScoreAndCountTowardsMedals()
+        {
+            const double BOTTOM_RIGHT = 0.1, BOTTOM_LEFT = 0.4, TOP_LEFT = 0.7, TOP_RIGHT = 0.9;
+            // Refills after an ignition may set off more by chance; the same draws make it repeatable.
+            KuchibiGame.sRandom = new Random(7);
+            using (GameDriver driver = new GameDriver())
+            {
+                driver.ToMainMenu();
+                BoardBase board = driver.StartGame(Mode.MARATHON, GameDataBase.Difficulty.EASY);
+                GameDataBase data = driver.Game.SaveGame.getGameData();
+                MedalData medals = driver.Game.SaveGame.MedalData;
+                int bronzes = medals.getMedalCount(MedalData.Medal.BRONZE);
+
+                // Three corners and a fourth turned away: turning it closes a loop of four.
+                flipAt(driver, board, 4, 4, (f, g) => new[] {
+                    (3, 3, (BasicStone)corner(f, g, 3, 3, BOTTOM_RIGHT)), (4, 3, corner(f, g, 4, 3, BOTTOM_LEFT)),
+                    (3, 4, corner(f, g, 3, 4, TOP_RIGHT)), (4, 4, corner(f, g, 4, 4, BOTTOM_LEFT)), (4, 5, straight(f, g, 4, 5, true)) });
+                long loops = medalValue(medals, MedalData.MedalType.TOTAL_LOOPS);
+                Assert.True(loops >= 1);
+                long afterLoop = data.TotalScore;
+                Assert.True(afterLoop > 0);
+
+                // A row of horizontal stones with one vertical: flipping it makes a streak from border to border.
+                flipAt(driver, board, 4, 8, (f, g) =>
+                {
+                    var row = new (int, int, BasicStone)[BoardBase.BOARD_SIZE];
+                    for (int x = 0; x < BoardBase.BOARD_SIZE; x++)
+                        row[x] = (x, 8, straight(f, g, x, 8, x != 4));
+                    return row;
+                });
+                Assert.True(medalValue(medals, MedalData.MedalType.TOTAL_STREAKS) >= 1);
+                Assert.True(data.TotalScore > afterLoop);
+
+                // A ring of eight closed around one stone is a kuchibi.
+                long afterStreak = data.TotalScore, kuchibis = medalValue(medals, MedalData.MedalType.TOTAL_KUCHIBIS);
+                loops = medalValue(medals, MedalData.MedalType.TOTAL_LOOPS);
+                flipAt(driver, board, 4, 3, (f, g) => new[] {
+                    (3, 3, (BasicStone)corner(f, g, 3, 3, BOTTOM_RIGHT)), (4, 3, straight(f, g, 4, 3, false)), (5, 3, corner(f, g, 5, 3, BOTTOM_LEFT)),
+                    (3, 4, straight(f, g, 3, 4, false)), (5, 4, straight(f, g, 5, 4, false)),
+                    (3, 5, corner(f, g, 3, 5, TOP_RIGHT)), (4, 5, straight(f, g, 4, 5, true)), (5, 5, corner(f, g, 5, 5, TOP_LEFT)) });
+                Assert.True(medalValue(medals, MedalData.MedalType.TOTAL_KUCHIBIS) > kuchibis);
+                Assert.True(data.TotalScore > afterStreak);
+
+                // Totals reaching a threshold earn the medal.
+                loops = medalValue(medals, MedalData.MedalType.TOTAL_LOOPS);
+                Assert.Equal(50, MedalData.getThreshold(MedalData.MedalType.TOTAL_LOOPS, MedalData.Medal.BRONZE));
+                GameDriver.OnGameThread(() => medals.registerTotalValue(49 - loops, MedalData.MedalType.TOTAL_LOOPS));
+                Assert.Equal(bronzes, medals.getMedalCount(MedalData.Medal.BRONZE));
+                GameDriver.OnGameThread(() => medals.registerTotalValue(1, MedalData.MedalType.TOTAL_LOOPS));
+                Assert.Equal(bronzes + 1, medals.getMedalCount(MedalData.Medal.BRONZE));
+            }
+        }
+
+        /// <summary>The first use of a thing opens its tutorial message over the game; A closes it.</summary>
+        private static void closeTutorial(GameDriver driver)
+        {
+            driver.Step(30);
+            while (driver.Dialog != null)
+            {
+                driver.Step(60);
+                driver.Press(Buttons.A);
+                driver.Step(30);
+            }
+        }
+
+        [Fact]
+        public void JokerOffersStonesBCancelsAndAPlacesTheChosenOne()
+        {
+            using (GameDriver driver = new GameDriver())
+            {
+                driver.ToMainMenu();
+                BoardBase board = driver.StartGame(Mode.MARATHON, GameDataBase.Difficulty.EASY);
+                Point cursor = GameDriver.Field<Point>(board, "mCurrent");
+                BasicStone[,] stones = GameDriver.Field<BasicStone[,]>(board, "mStones");
+                BasicStone joker = null;
+                GameDriver.OnGameThread(() =>
+                {
+                    joker = new StraightStone(true, cursor, -1, 0, stones, driver.Game);
+                    joker.setExtra(Extra.ExtraType.JOKER);
+                    stones[cursor.X, cursor.Y] = joker;
+                });
+                driver.Press(Buttons.A);
+                Assert.True(driver.Game.JokerSelector.Visible);
+                closeTutorial(driver);
+                driver.Press(Buttons.B);
+                driver.StepUntil(() => !driver.Game.JokerSelector.Visible, 120, "selector slides out");
+                Assert.Same(joker, stones[cursor.X, cursor.Y]);
+
+                // Up and to the right points at the second stone of the six, a corner. The
+                // selector takes input once it has slid in.
+                driver.Press(Buttons.A);
+                driver.Step(60);
+                VirtualController.LeftStick = new Vector2(1, 0.5f);
+                driver.Step(3);
+                VirtualController.LeftStick = Vector2.Zero;
+                driver.Press(Buttons.A);
+                driver.StepUntil(() => !driver.Game.JokerSelector.Visible, 120, "selector slides out");
+                CornerStone placed = Assert.IsType<CornerStone>(stones[cursor.X, cursor.Y]);
+                Assert.Equal(CornerStone.Corner.BOTTOM_LEFT, placed.CornerType);
+            }
+        }
     }
 }

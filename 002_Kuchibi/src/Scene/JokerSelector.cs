@@ -109,7 +109,7 @@ namespace Kuchibi.Scene {
             base.reset();
             // Sized for two texts, two strips, six stones and the pointer; adding any element to
             // the show/hide animation needs a larger array or cnt will run past the end.
-            GameLib.Animation.MoveAnimationTarget2D[] animationTargets = new GameLib.Animation.MoveAnimationTarget2D[6 + 5 + 1];
+            GameLib.Animation.MoveAnimationTarget2D[] animationTargets = new GameLib.Animation.MoveAnimationTarget2D[6 + 4 + 1];
             int cnt = 0;
 
             // load stones
