@@ -100,6 +100,15 @@ namespace Kuchibi.Tests
                 // Tell a friend opens the Guide's message screen.
                 first.Choose(1);
                 first.StepUntil(() => Guide.IsVisible, 120, "compose message");
+                first.WaitForDialog<OptionsDialog>();
+                // The picture size is defined again: one step larger, confirmed with A.
+                first.Select(3);
+                first.StepUntil(() => first.InitState == GameInitComponent.MainThreadAction.SET_TITLE_SAFE_ZOOM, 120, "zoom definition");
+                first.Step(10);
+                first.Stick(new Vector2(0, 1));
+                first.Press(Buttons.A);
+                first.StepUntil(() => first.InitState == GameInitComponent.MainThreadAction.INIT_COMPLETE, 120, "zoom defined");
+                first.WaitForDialog<OptionsDialog>();
                 first.StepUntil(() => !first.Game.SaveWorker.isSavingActive(), 300, "saved");
                 first.KeepSaveFolder = true;
                 folder = first.SaveFolder;
@@ -111,6 +120,7 @@ namespace Kuchibi.Tests
                 Assert.Equal(Util.volumeIndexToValue(5), second.Game.Background.SoundFXVolume);
                 Assert.False(second.Game.SaveGame.VibrationActive);
                 Assert.True(second.Game.SaveGame.ColorBlindActive);
+                Assert.Equal(GameInitComponent.MAX_TITLE_SAFE_ZOOM - 1, second.Game.GameInitComponent.OptionsData.TitleSafeZoomFactor);
             }
         }
 
