@@ -376,5 +376,35 @@ namespace Kuchibi.Tests
                 Assert.Equal(CornerStone.Corner.BOTTOM_LEFT, placed.CornerType);
             }
         }
+
+        [Fact]
+        public void MarathonIsWonByALoopOfGoldenStones()
+        {
+            using (GameDriver driver = new GameDriver())
+            {
+                driver.ToMainMenu();
+                BoardBase board = driver.StartGame(Mode.MARATHON, GameDataBase.Difficulty.EASY);
+                BasicStone[,] field = GameDriver.Field<BasicStone[,]>(board, "mStones");
+                GameDriver.OnGameThread(() =>
+                {
+                    KuchibiGame game = driver.Game;
+                    field[3, 3] = corner(field, game, 3, 3, 0.1);
+                    field[4, 3] = corner(field, game, 4, 3, 0.4);
+                    field[3, 4] = corner(field, game, 3, 4, 0.9);
+                    field[4, 4] = corner(field, game, 4, 4, 0.4);
+                    field[4, 5] = straight(field, game, 4, 5, true);
+                    foreach (BasicStone stone in new[] { field[3, 3], field[4, 3], field[3, 4], field[4, 4] })
+                        stone.IsGolden = true;
+                    typeof(BoardBase).GetField("mCurrent", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(board, new Point(4, 4));
+                });
+                driver.Press(Buttons.A);
+                driver.StepUntil(() => board.MyBoardPhase == BoardBase.BoardPhase.GAME_WON, 1200, "game won");
+                driver.StepUntil(() => driver.Dialog is KuchibiConfirmDialog, 1800, "end dialog");
+                driver.Step(60);
+                driver.Press(Buttons.A);
+                driver.WaitForDialog<MainDialog>();
+                Assert.Null(driver.Game.SaveGame.getGameData());
+            }
+        }
     }
 }
