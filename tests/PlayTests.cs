@@ -120,7 +120,7 @@ namespace Kuchibi.Tests
         }
 
         [Fact]
-        public void ScrambleXDropsTheNextStoneAtOnce()
+        public void ScrambleXDropsTheNextStoneAtOnceAndAFullColumnEndsTheGame()
         {
             using (GameDriver driver = new GameDriver())
             {
@@ -132,6 +132,17 @@ namespace Kuchibi.Tests
                 Assert.True(timeLeft > 0.5f);
                 driver.Press(Buttons.X, 2);
                 Assert.Equal("DROP", GameDriver.Field<object>(manager, "mPhase").ToString());
+
+                // A stone dropping into a full column overflows the board: game over.
+                BasicStone[,] stones = GameDriver.Field<BasicStone[,]>(board, "mStones");
+                int column = GameDriver.Field<BasicStone>(manager, "mNextStone").Coords.X;
+                GameDriver.OnGameThread(() =>
+                {
+                    for (int y = 0; y < BoardBase.BOARD_SIZE; y++)
+                        if (stones[column, y] == null)
+                            stones[column, y] = new StraightStone(true, new Point(column, y), -1, 0, stones, driver.Game);
+                });
+                driver.StepUntil(() => board.MyBoardPhase == BoardBase.BoardPhase.GAME_OVER, 600, "overflow");
             }
         }
 
