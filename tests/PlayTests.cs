@@ -16,6 +16,7 @@ namespace Kuchibi.Tests
         public void TimerGameEndsWhenTimeRunsOutAndKeepsTheHighscore()
         {
             string folder;
+            long total;
             using (GameDriver driver = new GameDriver())
             {
                 driver.ToMainMenu();
@@ -24,12 +25,20 @@ namespace Kuchibi.Tests
                 double before = data.TimeInMillis;
                 driver.Step(30);
                 Assert.True(data.TimeInMillis < before);
+                // Passing below an orb's mark uses that orb up.
+                int orbs = data.ActiveTimeOrbCount;
+                Assert.True(orbs > 1);
+                GameDriver.OnGameThread(() => data.TimeInMillis = (orbs - 1) * 10000 + 1000 + 20);
+                driver.Step(5);
+                Assert.Equal(orbs - 1, data.ActiveTimeOrbCount);
                 GameDriver.OnGameThread(() =>
                 {
                     data.addScore(1234, driver.Game.ScoreManager, board.MyHUD);
                     data.TimeInMillis = 50;
                 });
                 driver.StepUntil(() => board.MyBoardPhase == BoardBase.BoardPhase.GAME_OVER, 120, "game over");
+                total = data.TotalScore;
+                Assert.True(total >= 1234);
                 driver.WaitForDialog<KuchibiConfirmDialog>(1200);
                 driver.Press(Buttons.A);
                 driver.WaitForDialog<MainDialog>();
@@ -44,7 +53,7 @@ namespace Kuchibi.Tests
                 driver.ToMainMenu();
                 ScoreListDialogBase.Representation highscores = driver.Game.GameData.CommonHighscores.getHighscoreListRepresentation(3);
                 Assert.StartsWith(Environment.UserName, highscores.mGamertagColumn);
-                Assert.StartsWith(1234.ToString("N0"), highscores.mScoreColumn);
+                Assert.StartsWith(total.ToString("N0") + "\n", highscores.mScoreColumn);
                 Assert.Equal(0, driver.Game.TopScores.indexOf(3, Environment.UserName));
             }
         }
@@ -227,6 +236,9 @@ namespace Kuchibi.Tests
                 GameLib.IO.TypedMemoryWriter recording = GameDriver.Field<GameLib.IO.TypedMemoryWriter>(board, "mReplayDataWriter");
                 driver.Stick(new Vector2(0, 1));
                 Point flipped = GameDriver.Field<Point>(board, "mCurrent");
+                // A straight stone always flips, so the move is recorded.
+                BasicStone[,] stones = GameDriver.Field<BasicStone[,]>(board, "mStones");
+                GameDriver.OnGameThread(() => stones[flipped.X, flipped.Y] = new StraightStone(true, flipped, -1, 0, stones, driver.Game));
                 driver.Press(Buttons.A);
                 byte[] replay = recording.toArray();
                 driver.StepUntil(() => board.MyBoardPhase == BoardBase.BoardPhase.PLAY, 1200, "turn over");
