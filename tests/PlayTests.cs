@@ -394,9 +394,9 @@ namespace Kuchibi.Tests
                 driver.Step(3);
                 VirtualController.LeftStick = Vector2.Zero;
                 driver.Press(Buttons.A);
-                driver.StepUntil(() => !driver.Game.JokerSelector.Visible, 120, "selector slides out");
                 CornerStone placed = Assert.IsType<CornerStone>(stones[cursor.X, cursor.Y]);
                 Assert.Equal(CornerStone.Corner.BOTTOM_LEFT, placed.CornerType);
+                driver.StepUntil(() => !driver.Game.JokerSelector.Visible, 120, "selector slides out");
             }
         }
 
