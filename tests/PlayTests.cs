@@ -83,7 +83,13 @@ namespace Kuchibi.Tests
                 driver.StepUntil(() => board.MyBoardPhase == BoardBase.BoardPhase.PLAY, 1200, "turn over");
                 driver.CloseMessages();
 
-                // Start pauses; back to the main menu saves the game first.
+                // Start pauses; B resumes once the buttons are released.
+                driver.Press(Buttons.Start);
+                driver.WaitForDialog<PauseDialog>();
+                Assert.True(driver.Game.isPaused());
+                driver.Press(Buttons.B);
+                driver.StepUntil(() => !driver.Game.isPaused() && driver.Dialog == null, 300, "resumed");
+                // Back to the main menu from the pause menu saves the game first.
                 driver.PauseAndGoBackToMainMenu();
                 Assert.NotNull(driver.Game.SaveGame.getGameData());
 
