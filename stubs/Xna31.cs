@@ -60,9 +60,14 @@ namespace Microsoft.Xna.Framework.Graphics
             }
         }
 
+        // MonoGame binds a state object to one device, so each device's RenderState keeps its own pair.
+        private readonly RasterizerState ScissorOn = new RasterizerState { CullMode = CullMode.None, ScissorTestEnable = true };
+        private readonly RasterizerState ScissorOff = new RasterizerState { CullMode = CullMode.None, ScissorTestEnable = false };
+
+        /// <summary>One state object for each setting, as SpriteBatch.Begin asks for it many times a frame.</summary>
         internal RasterizerState Rasterizer
         {
-            get { return new RasterizerState { CullMode = CullMode.None, ScissorTestEnable = mScissorTestEnable }; }
+            get { return mScissorTestEnable ? ScissorOn : ScissorOff; }
         }
 
         private void applyBlend()
