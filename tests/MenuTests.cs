@@ -110,6 +110,9 @@ namespace Kuchibi.Tests
                 first.StepUntil(() => first.InitState == GameInitComponent.MainThreadAction.INIT_COMPLETE, 120, "zoom defined");
                 first.WaitForDialog<OptionsDialog>();
                 first.StepUntil(() => !first.Game.SaveWorker.isSavingActive(), 300, "saved");
+                // B closes the options back to the main menu.
+                first.Press(Buttons.B);
+                first.WaitForDialog<MainDialog>();
                 first.KeepSaveFolder = true;
                 folder = first.SaveFolder;
             }
@@ -197,6 +200,11 @@ namespace Kuchibi.Tests
                     driver.WaitForDialog<HighscoresAndMedalsDialog>();
                     driver.Select(2);
                     driver.WaitForDialog<HighscoresDialog>();
+                    driver.Press(Buttons.B);
+                    driver.WaitForDialog<HighscoresAndMedalsDialog>();
+                    // B closes the records back to the main menu.
+                    driver.Press(Buttons.B);
+                    driver.WaitForDialog<MainDialog>();
                 }
                 finally
                 {

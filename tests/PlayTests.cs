@@ -87,6 +87,11 @@ namespace Kuchibi.Tests
                 driver.Press(Buttons.Start);
                 driver.WaitForDialog<PauseDialog>();
                 Assert.True(driver.Game.isPaused());
+                // Its options close with B back to the pause menu.
+                driver.Select(3);
+                driver.WaitForDialog<OptionsDialog>();
+                driver.Press(Buttons.B);
+                driver.WaitForDialog<PauseDialog>();
                 driver.Press(Buttons.B);
                 driver.StepUntil(() => !driver.Game.isPaused() && driver.Dialog == null, 300, "resumed");
                 // Back to the main menu from the pause menu saves the game first.

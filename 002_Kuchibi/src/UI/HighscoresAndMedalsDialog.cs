@@ -38,13 +38,9 @@ namespace Kuchibi.UI
 		protected override void dialogClosed(int selectedIndex)
 		{
 			// The index is the chosen row in the setChoices order, so reordering the choices means
-			// renumbering these cases; -1 means the dialog closed through its animation.
+			// renumbering these cases; B or Start (-1) reaches the cancel branch.
 			switch (selectedIndex)
 			{
-				case -1:
-					//do not play a sound since the dialog simply closes via animation
-					break;
-
 				case 0:
 					mMyGame.Dialogs.showDialog(new MedalsDialog(mMyGame));
 					break;

@@ -69,9 +69,6 @@ namespace Kuchibi.UI
 		{
 			switch (selectedIndex)
 			{
-				case -1:
-					break;
-
 				case 0:
 					// Each sub-dialog gets the same background setting as this menu.
 					VolumeDialog vd = new VolumeDialog.SoundFX(mOpaqueBackground, mMyGame);
