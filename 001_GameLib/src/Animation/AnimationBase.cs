@@ -189,6 +189,8 @@ namespace GameLib.Animation
         //
         public float getTotalProgress()
         {
+            if (this.mCurrentFrame >= this.mKeyFrames.Count)
+                return 1;
             AnimationBase.KeyFrame currentKeyFrame = this.mKeyFrames[this.mCurrentFrame];
             return this.mProgressForPreviousFrames + currentKeyFrame.mProgress *
                 currentKeyFrame.mFractionOfTotalDuration;
