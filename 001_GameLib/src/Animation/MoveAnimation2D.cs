@@ -72,7 +72,8 @@ namespace GameLib.Animation
             base.nextFrame(); // Very important, do not remove.
             // After a NO_MOVE frame, the next frame interpolates from the last real end position.
             if (mEndPos != NO_MOVE)
-                mStartPos = mEndPos;
+                mStartPos = new Vector2(mEndPos.X == KEEP ? mTarget.Pos.X : mEndPos.X,
+                    mEndPos.Y == KEEP ? mTarget.Pos.Y : mEndPos.Y);
             if (mCurrentFrame < mPositions.Count)
                 mEndPos = mPositions[mCurrentFrame];
         }
@@ -161,15 +162,21 @@ namespace GameLib.Animation
         }
 
 
+        /// <summary>
+        /// Each axis comes from the newest keyframe that sets it, or from the start position; KEEP
+        /// axes and NO_MOVE frames are passed over.
+        /// </summary>
         private Vector2 getLastValidPosition()
         {
-            for (int i = mPositions.Count - 1; i >= 0; i--)
+            Vector2 lastPos = mStartPos;
+            foreach (Vector2 pos in mPositions)
             {
-                Vector2 pos = mPositions[i];
-                if (pos != NO_MOVE)
-                    return pos;
+                if (pos.X != KEEP)
+                    lastPos.X = pos.X;
+                if (pos.Y != KEEP)
+                    lastPos.Y = pos.Y;
             }
-            return mStartPos;
+            return lastPos;
         }
 
 
