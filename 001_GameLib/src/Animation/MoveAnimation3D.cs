@@ -75,7 +75,11 @@ namespace GameLib.Animation
             base.nextFrame();
             if (mEndPos != NO_MOVE)
             {
-                mStartPos = mEndPos;
+                // KEEP coordinates take the target's current value as the next start.
+                Vector3 curPos = mTarget.Pos;
+                mStartPos = new Vector3(float.IsPositiveInfinity(mEndPos.X) ? curPos.X : mEndPos.X,
+                    float.IsPositiveInfinity(mEndPos.Y) ? curPos.Y : mEndPos.Y,
+                    float.IsPositiveInfinity(mEndPos.Z) ? curPos.Z : mEndPos.Z);
             }
             // Past the last frame, mEndPos stays on the final position.
             if (mCurrentFrame < mPositions.Count)
@@ -268,20 +272,28 @@ namespace GameLib.Animation
         }
 
         /// <summary>
-        /// Returns the newest entry that is not NO_MOVE, or the start position from init if there
-        /// is none. Entries with only some coordinates set to KEEP count as valid.
+        /// Each coordinate is taken from the newest entry that sets it, or from the start position
+        /// from init if none does; KEEP coordinates and NO_MOVE entries are passed over.
         /// </summary>
         private Vector3 getLastValidPosition()
         {
-            for (int i = mPositions.Count - 1; i >= 0; --i)
+            Vector3 lastPos = mStartPos;
+            foreach (Vector3 pos in mPositions)
             {
-                Vector3 pos = mPositions[i];
-                if (pos != NO_MOVE)
+                if (!float.IsPositiveInfinity(pos.X))
                 {
-                    return pos;
+                    lastPos.X = pos.X;
+                }
+                if (!float.IsPositiveInfinity(pos.Y))
+                {
+                    lastPos.Y = pos.Y;
+                }
+                if (!float.IsPositiveInfinity(pos.Z))
+                {
+                    lastPos.Z = pos.Z;
                 }
             }
-            return mStartPos;
+            return lastPos;
         }
     }
 }
