@@ -83,6 +83,7 @@ namespace GameLib.GamePad
             {
                 mValues = values;
                 mValueIndex = -1;
+                mPaused = false;
 
                 if (!sActiveRumblers.Contains(this))
                 {
