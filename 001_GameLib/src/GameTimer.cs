@@ -39,8 +39,9 @@ namespace GameLib
             // on a zero-length update.
             if (mExpiredDelegate != null && mDurationInMillis <= 0)
             {
-                mExpiredDelegate();
+                TimerExpiredDelegate expired = mExpiredDelegate;
                 mExpiredDelegate = null;
+                expired();
             }
         }
 
