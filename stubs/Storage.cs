@@ -31,15 +31,6 @@ namespace Microsoft.Xna.Framework.Storage
             Directory.CreateDirectory(path);
             return new StorageContainer(path);
         }
-
-        public void DeleteContainer(string titleName)
-        {
-            if (!IsConnected)
-                throw new StorageDeviceNotConnectedException();
-            string path = Path.Combine(RootDirectory, titleName);
-            if (Directory.Exists(path))
-                Directory.Delete(path, true);
-        }
     }
 
     public class StorageContainer : IDisposable

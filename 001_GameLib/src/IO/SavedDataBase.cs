@@ -167,11 +167,11 @@ namespace GameLib.IO
                     // ... and do a save to create new file
                     try
                     {
-                        // The whole container is deleted, not just mFilename, and then fresh data
-                        // is written to a new one. Failures are swallowed, and the fresh data then
-                        // stays only in memory.
-                        storageDevice.DeleteContainer(mContainerName);
+                        // Only mFilename is deleted, not the rest of the container, and then fresh
+                        // data is written to a new file. Failures are swallowed, and the fresh data
+                        // then stays only in memory.
                         container = storageDevice.OpenContainer(mContainerName);
+                        File.Delete(Path.Combine(container.Path, mFilename));
                         // The GUID check is skipped because the old file has just been deleted.
                         saveData(container, true);
                     }
