@@ -88,6 +88,7 @@ namespace GameLib.Particle {
             // The change runs over the last (1 - delayFactor) of the lifetime. With a lifetime of
             // 2 s and a delayFactor of 0.25, it starts after 0.5 s and lasts 1.5 s. A delayFactor
             // of 1 gives zero duration, and the channel never changes.
+            mMoveInfo.mActive = true;
             mMoveInfo.mDuration = mParticleLiftetime * (1.0f - delayFactor);
             mMoveInfo.mAnimFactor = animFactor;
 
@@ -156,7 +157,7 @@ namespace GameLib.Particle {
                 mRemainingTime = 0.0f;
             }
 
-            if (mRemainingTime < mMoveInfo.mDuration) {
+            if (mMoveInfo.mActive  &&  mRemainingTime < mMoveInfo.mDuration) {
                 // animTime goes from 0 to 1 over the duration. animFactor is an exponent: with 2
                 // the change starts slowly, and halfway gives 0.25.
                 float animTime = (mMoveInfo.mDuration - mRemainingTime) / mMoveInfo.mDuration;
