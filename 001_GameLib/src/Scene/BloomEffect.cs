@@ -275,10 +275,10 @@ namespace GameLib.Scene
 
 		private void draw(Texture2D texture, int width, int height, Effect effect, SpriteBatch spriteBatch)
 		{
-			// The effect pass wraps the deferred batch, so the sprite is drawn with the shader
+			// The effect pass wraps the immediate batch, so the sprite is drawn with the shader
 			// during spriteBatch.End(). End must therefore run before the pass ends. SaveState
 			// restores device state afterwards.
-			spriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Deferred, SaveStateMode.SaveState);
+			spriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Immediate, SaveStateMode.SaveState);
 			effect.Begin();
 			effect.CurrentTechnique.Passes[0].Begin();
             
