@@ -120,9 +120,9 @@ namespace GameLib.Scene
             foreach (ModelMesh mesh in mModel.Meshes)
             {
                 BoundingSphere sphere = mesh.BoundingSphere;
-                // A mesh is skipped without drawing when its bounding sphere, moved by the world
-                // matrix, lies outside the frustum.
-                if (sphere.Transform(world).Intersects(boundingFrustum))
+                // A mesh is skipped without drawing when its bounding sphere, moved by its bone's
+                // absolute transform and the world matrix, lies outside the frustum.
+                if (sphere.Transform(mTransforms[mesh.ParentBone.Index] * world).Intersects(boundingFrustum))
                 {
                     foreach (BasicEffect effect in mesh.Effects)
                     {
