@@ -26,6 +26,8 @@ namespace GameLib.Scene
         private ResolveTexture2D mPreviousScene;
         // render target to return to after the render pass
         private RenderTarget2D mOriginalRenderTarget;
+        // copy of the scene drawn into the original render target, sampled while that target is drawn into
+        private RenderTarget2D mSceneCopy;
 
         public WarpEffect(int drawOrder, GameBase myGame)
             : base(myGame)
@@ -115,7 +117,16 @@ namespace GameLib.Scene
                 // Unbinding the target is what resolves it, so GetTexture then returns the scene
                 // drawn into it.
                 GraphicsDevice.SetRenderTarget(0, null); // resolve to texture
-                sceneTexture = mOriginalRenderTarget.GetTexture();
+                if (mSceneCopy == null)
+                {
+                    mSceneCopy = new RenderTarget2D(GraphicsDevice, mOriginalRenderTarget.Width, mOriginalRenderTarget.Height, false, mOriginalRenderTarget.Format, DepthFormat.None);
+                }
+                GraphicsDevice.SetRenderTarget(0, mSceneCopy);
+                mSpriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Deferred, SaveStateMode.None);
+                mSpriteBatch.Draw(mOriginalRenderTarget.GetTexture(), Vector2.Zero, Color.White);
+                mSpriteBatch.End();
+                GraphicsDevice.SetRenderTarget(0, null);
+                sceneTexture = mSceneCopy.GetTexture();
             }
 
             // store original depth stencil buffer and indicate that we don't want depth reading/writing for our warp effect
