@@ -228,7 +228,8 @@ namespace GameLib.UI
         {
             // Texts are drawn afterwards, so unless the batch sorts by depth or texture they
             // appear over the image.
-            spriteBatch.Draw(mTexture, mDestinationRect, mSourceRect, mColor, mRotation, mOrigin, mSpriteEffects, 0);
+            Vector2 sourceOrigin = new Vector2(mOrigin.X * mSourceRect.Width / mBounds.X, mOrigin.Y * mSourceRect.Height / mBounds.Y);
+            spriteBatch.Draw(mTexture, mDestinationRect, mSourceRect, mColor, mRotation, sourceOrigin, mSpriteEffects, 0);
             if (mTexts != null)
             {
                 foreach (TextInfo text in mTexts)
