@@ -674,6 +674,7 @@ namespace GameLib.UI
 		{
 			mBeforeChangeAnimations = null;
 			mAfterChangeAnimations = null;
+			mLongestBeforeChangeAnimation = null;
 		}
 	}
 	
