@@ -62,13 +62,12 @@ namespace GameLib
                 return NOT_A_POINT;
             }
 
-            float offset = denominator < 0 ? -denominator / 2 : denominator / 2;
             float intersectionX = b1 * c2 - b2 * c1;
             float intersectionY = a2 * c1 - a1 * c2;
 
             return new Vector2(
-                (intersectionX < 0 ? intersectionX - offset : intersectionX + offset) / denominator,
-                (intersectionY < 0 ? intersectionY - offset : intersectionY + offset) / denominator);
+                intersectionX / denominator,
+                intersectionY / denominator);
         }
 
         public static float calcRotationZAsRad(Vector3 vector)
