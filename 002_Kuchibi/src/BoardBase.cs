@@ -711,8 +711,8 @@ namespace Kuchibi{
 				for(int y = 0; y < BOARD_SIZE; y++){
 					BasicStone stone = mStones[x,y];
 					if(stone != null){
-						// collectKuchibiStones reads mCurrent, not (x, y), so the enclosed area is
-						// measured around the cursor cell while the lists come from this stone.
+						// collectKuchibiStones is given (x, y), so the enclosed area is measured
+						// around this stone, the same stone the lists come from.
 						this.collectConnectedStones(x, y);
 						BasicStone stoneLeft = mConnectedStonesLeft[mConnectedStonesLeft.Count - 1];
 						BasicStone stoneRight = mConnectedStonesRight[mConnectedStonesRight.Count - 1];
@@ -721,7 +721,7 @@ namespace Kuchibi{
 						ExtraType extraToRecreate;
 						int scoreMultiplier;
 						if(!stoneLeft.IsBasic && stoneLeft == stoneRight){
-							if(collectKuchibiStones()){
+							if(collectKuchibiStones(new Point(x, y))){
 								ignitionReason = IgnitionReason.LOOP;
 								extraToRecreate = ExtraType.SUPER_BOMB_LOOP;
 								scoreMultiplier = 10;
@@ -1129,8 +1129,12 @@ namespace Kuchibi{
 		/// in each of four scans along its row and column.
 		/// </summary>
 		private bool collectKuchibiStones(){
-			Point topRight = mCurrent;
-			Point bottomLeft = mCurrent;
+			return collectKuchibiStones(mCurrent);
+		}
+
+		private bool collectKuchibiStones(Point center){
+			Point topRight = center;
+			Point bottomLeft = center;
 			foreach(BasicStone stone in mConnectedStonesLeft){
 				Point pos = stone.Coords;
 				topRight.X = Math.Max(topRight.X, pos.X);
@@ -1145,7 +1149,7 @@ namespace Kuchibi{
 				bottomLeft.X = Math.Min(bottomLeft.X, pos.X);
 				bottomLeft.Y = Math.Min(bottomLeft.Y, pos.Y);
 			}
-			BasicStone ignitionStone = mStones[mCurrent.X, mCurrent.Y];
+			BasicStone ignitionStone = mStones[center.X, center.Y];
 			for(int c = bottomLeft.X; c <= topRight.X; c++){
 				for(int r = bottomLeft.Y; r <= topRight.Y; r++){
 					BasicStone stone = mStones[c, r];
