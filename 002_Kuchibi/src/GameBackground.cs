@@ -355,6 +355,11 @@ namespace Kuchibi {
         /// must be 0 to 9 with 0 being the main screen.
         /// </summary>
         private void setBackground(int level, bool showTitle, int[] offsets, bool startMusic, ContentManager content) {
+            // Layers still sliding out from an earlier change sit at indexes 1 to 6 ahead of the
+            // current six; their removal would be lost with the cleared animations, so drop them now.
+            while (this.getSpriteCount() > 7) {
+                this.removeSprite(this.getSprite(1));
+            }
             mAnimations.clear();
 
             // Index 0 is the title sprite, so a count above one means layers from an earlier call
