@@ -79,9 +79,9 @@ namespace Kuchibi.UI.Help {
             mBackground.draw(mSpriteBatch);
 			mSpriteBatch.End();
 
-			// Deferred mode is needed here: Immediate would apply the sprite shader on Begin and
-			// the custom effect would not take over the pixel stage.
-			mSpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.SaveState);
+			// Immediate mode is needed here: it applies the sprite shader on Begin, so the custom
+			// effect begun after it takes over the pixel stage while the sprite is drawn.
+			mSpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.SaveState);
             mEffect.Begin();
             mEffect.CurrentTechnique.Passes[0].Begin();
 			mSpriteBatch.Draw(mRenderTarget.GetTexture(), Vector2.Zero, Color.White);
