@@ -181,7 +181,7 @@ namespace Kuchibi.UI
             }
 
             GameLib.GamePad.StickControl.Dir choiceChange = mLeftStick.getStickDirection2UpDown(pad, elapsedSeconds);
-            if (choiceChange == GameLib.GamePad.StickControl.Dir.DOWN)
+            if (choiceChange == GameLib.GamePad.StickControl.Dir.UP)
             {
                 mCurrentSelectedIndex--;
                 if (mCurrentSelectedIndex < 0)
@@ -193,7 +193,7 @@ namespace Kuchibi.UI
                 setDisplayTexts();
                 mMyGame.SoundBank.PlayCue("Menu Change");
             }
-            else if (choiceChange == GameLib.GamePad.StickControl.Dir.UP)
+            else if (choiceChange == GameLib.GamePad.StickControl.Dir.DOWN)
             {
                 mCurrentSelectedIndex++;
                 if (mCurrentSelectedIndex >= MedalData.TYPE_COUNT)
