@@ -153,7 +153,7 @@ namespace GameLib.Scene
                 mWarpEffect.Begin();
                 // Blending is off, so each pass replaces the buffer contents. Any accumulation
                 // happens only through the displacementTexture parameter.
-                mSpriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Deferred, SaveStateMode.None);
+                mSpriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Immediate, SaveStateMode.None);
                 EffectPass pass = mWarpEffect.CurrentTechnique.Passes[0];
                 pass.Begin();
                 mSpriteBatch.Draw(mDisplacementTexture, Vector2.Zero, Color.White);
@@ -176,7 +176,7 @@ namespace GameLib.Scene
             mWarpEffect.CurrentTechnique = mWarpEffect.Techniques["WarpRender"];
             mWarpEffect.Parameters["displacementTexture"].SetValue(mDisplacementTexture);
             mWarpEffect.Begin();
-            mSpriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Deferred, SaveStateMode.None);
+            mSpriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Immediate, SaveStateMode.None);
             EffectPass lastPass = mWarpEffect.CurrentTechnique.Passes[0];
             lastPass.Begin();
             mSpriteBatch.Draw(sceneTexture, Vector2.Zero, Color.White);
