@@ -158,7 +158,24 @@ namespace Kuchibi.Tests
             warp.addBubbleWarp(new Vector2(640, 360), 0.2f, 0.5f, 1f, 1f);
             Assert.True(warp.Enabled && warp.Visible);
             warp.Update(elapsed(0.5));
-            GameDriver.OnGameThread(() => warp.Draw(elapsed(0.5)));
+            Color centre = Color.Transparent;
+            GameDriver.OnGameThread(() =>
+            {
+                GraphicsDevice device = mGame.GraphicsDevice;
+                PresentationParameters pp = device.PresentationParameters;
+                using (RenderTarget2D scene = new RenderTarget2D(device, pp.BackBufferWidth, pp.BackBufferHeight, false, SurfaceFormat.Color, DepthFormat.None, 0, RenderTargetUsage.PreserveContents))
+                {
+                    // A scene drawn into a render target is warped back into that target.
+                    device.SetRenderTarget(scene);
+                    device.Clear(Color.White);
+                    warp.Draw(elapsed(0.5));
+                    device.SetRenderTarget(null);
+                    Color[] pixels = new Color[pp.BackBufferWidth * pp.BackBufferHeight];
+                    scene.GetData(pixels);
+                    centre = pixels[360 * pp.BackBufferWidth + 640];
+                }
+            });
+            Assert.Equal(Color.White, centre);
             Effect effect = GameDriver.Field<Effect>(warp, "mWarpEffect");
             Assert.Equal(new Vector2(0.5f, 0.5f), effect.Parameters["pos"].GetValueVector2());
             float radius = effect.Parameters["bulgeRadius"].GetValueSingle();

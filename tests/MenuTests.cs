@@ -33,10 +33,16 @@ namespace Kuchibi.Tests
                 first.KeepSaveFolder = true;
                 folder = first.SaveFolder;
             }
+            // An unreadable file of the shared container is made anew; the options beside it stay.
+            string options = Directory.GetFiles(folder, "optionsdata.sav", SearchOption.AllDirectories)[0];
+            string gameData = Path.Combine(Path.GetDirectoryName(options), "gamedata.sav");
+            File.WriteAllBytes(gameData, new byte[] { 1, 2, 3 });
             using (GameDriver second = new GameDriver(folder))
             {
                 second.ToMainMenu();
                 Assert.Equal(GameInitComponent.MAX_TITLE_SAFE_ZOOM - 2, second.Game.GameInitComponent.OptionsData.TitleSafeZoomFactor);
+                Assert.True(File.Exists(options));
+                Assert.True(new FileInfo(gameData).Length > 16);
             }
         }
 
@@ -162,6 +168,14 @@ namespace Kuchibi.Tests
                 driver.WaitForDialog<MoreGamesDialog>();
                 driver.Press(Buttons.B);
                 driver.WaitForDialog<HelpDialog>();
+                // A background changed again while the last one still slides out keeps only its own six layers and the title.
+                GameDriver.OnGameThread(() =>
+                {
+                    driver.Game.Background.setMainBackground(false, true);
+                    driver.Game.Background.setMainBackground(true, false);
+                });
+                driver.Step(90);
+                Assert.Equal(7, driver.Game.Background.getSpriteCount());
             }
         }
 
@@ -174,7 +188,10 @@ namespace Kuchibi.Tests
                 driver.Select(RECORDS);
                 driver.WaitForDialog<HighscoresAndMedalsDialog>();
                 driver.Select(0);
-                driver.WaitForDialog<MedalsDialog>();
+                MedalsDialog medals = driver.WaitForDialog<MedalsDialog>();
+                // Down moves the highlight to the next category.
+                driver.Stick(new Vector2(0, -1));
+                Assert.Equal(1, GameDriver.Field<int>(medals, "mCurrentSelectedIndex"));
                 driver.Press(Buttons.B);
                 driver.WaitForDialog<HighscoresAndMedalsDialog>();
                 // In the trial, top scores open the teaser; its unlock asks the marketplace, which
