@@ -6,7 +6,7 @@ with the techniques and parameters the code uses and one pass-through GLSL pixel
 draws the texture tinted by the vertex colour as the sprite shader does. XACT: a global settings
 file with the categories Global, Default and Music, a wave bank with one short silent 16-bit PCM
 wave, and a sound bank whose cues (one simple cue each) all play that wave.
-Run from 002_Kuchibi/Content: python3 make_placeholders.py
+Run from Kuchibi/Content: python3 make_placeholders.py
 """
 import struct, zlib
 
