@@ -324,7 +324,7 @@ namespace Kuchibi {
                 mParticleSourceRight.update(elapsedSeconds);
             }
 
-            if ((object)mMusicFadeAnimation != null) {
+            if (mMusicFadeAnimation != null) {
                 mMusicFadeAnimation.update(elapsedSeconds);
 
                 if (!mMusicFadeAnimation.isRunning()) {

@@ -152,10 +152,8 @@ namespace GameLib.Animation
         */
         public void addPositionsX(float duration, float animFactor, params float[] xPositions)
         {
-            float x;
-            foreach (float dX in xPositions)
+            foreach (float x in xPositions)
             {
-                x = dX;
                 addKeyFrame(duration, animFactor);
                 mPositions.Add(new Vector3(x, KEEP, KEEP));
             }
@@ -169,10 +167,8 @@ namespace GameLib.Animation
         */
         public void addPositionsY(float duration, float animFactor, params float[] yPositions)
         {
-            float y;
-            foreach (float dY in yPositions)
+            foreach (float y in yPositions)
             {
-                y = dY;
                 addKeyFrame(duration, animFactor);
                 mPositions.Add(new Vector3(KEEP, y, KEEP));
             }
@@ -186,10 +182,8 @@ namespace GameLib.Animation
         */
         public void addPositionsZ(float duration, float animFactor, params float[] zPositions)
         {
-            float z;
-            foreach (float dZ in zPositions)
+            foreach (float z in zPositions)
             {
-                z = dZ;
                 addKeyFrame(duration, animFactor);
                 mPositions.Add(new Vector3(KEEP, KEEP, z));
             }
@@ -222,11 +216,9 @@ namespace GameLib.Animation
         */
         public void addMoveByX(float duration, float animFactor, params float[] xMoves)
         {
-            float x;
             Vector3 lastPos;
-            foreach (float dX in xMoves)
+            foreach (float x in xMoves)
             {
-                x = dX;
                 addKeyFrame(duration, animFactor);
                 lastPos = getLastValidPosition();
                 mPositions.Add(new Vector3(lastPos.X + x, KEEP, KEEP));
@@ -241,11 +233,9 @@ namespace GameLib.Animation
         */
         public void addMoveByY(float duration, float animFactor, params float[] yMoves)
         {
-            float y;
             Vector3 lastPos;
-            foreach (float dY in yMoves)
+            foreach (float y in yMoves)
             {
-                y = dY;
                 addKeyFrame(duration, animFactor);
                 lastPos = getLastValidPosition();
                 mPositions.Add(new Vector3(KEEP, lastPos.Y + y, KEEP));
@@ -260,11 +250,9 @@ namespace GameLib.Animation
         */
         public void addMoveByZ(float duration, float animFactor, params float[] zMoves)
         {
-            float z;
             Vector3 lastPos;
-            foreach (float dZ in zMoves)
+            foreach (float z in zMoves)
             {
-                z = dZ;
                 addKeyFrame(duration, animFactor);
                 lastPos = getLastValidPosition();
                 mPositions.Add(new Vector3(KEEP, KEEP, lastPos.Z + z));
