@@ -91,7 +91,7 @@ namespace Kuchibi.UI.Help
             {
                 mSpriteBatch.DrawString(
                     mMyGame.StandardFont,
-                    Convert.ToString(mMyGame.TopScoreManager.MyVersion) + "-" + Convert.ToString((int)2) + "-" + Convert.ToString((int)mMyGame.TopScoreManager.MyMode) + "-" + Convert.ToString((int)mMyGame.TopScoreManager.MyState),
+                    Convert.ToString(mMyGame.TopScoreManager.MyVersion) + "-" + Convert.ToString(2) + "-" + Convert.ToString((int)mMyGame.TopScoreManager.MyMode) + "-" + Convert.ToString((int)mMyGame.TopScoreManager.MyState),
                     new Vector2(10, 695),
                     Color.Black,
                     0,
