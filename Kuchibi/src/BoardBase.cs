@@ -651,7 +651,7 @@ namespace Kuchibi{
 				extraToRecreate = ExtraType.BOMB_LOOP;
 				// Must run after collectConnectedStones, since it reads the connected lists and
 				// mCurrent to find the enclosed area.
-				if(collectKuchibiStones()){
+				if(collectKuchibiStones(mCurrent)){
 					scoreMultiplier = 5;
 					mExclamationManager.showExclamation(Properties.Resources.exclamation_kuchibi, currentStone.Pos, Color.Magenta, Color.Yellow, "Kuchibi");
 					mMedalData.registerTotalValue(1, MedalData.MedalType.TOTAL_KUCHIBIS);
@@ -1128,10 +1128,6 @@ namespace Kuchibi{
 		/// the ignition stone and both connected lists; a stone counts when a loop stone is found
 		/// in each of four scans along its row and column.
 		/// </summary>
-		private bool collectKuchibiStones(){
-			return collectKuchibiStones(mCurrent);
-		}
-
 		private bool collectKuchibiStones(Point center){
 			Point topRight = center;
 			Point bottomLeft = center;
