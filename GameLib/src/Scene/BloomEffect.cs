@@ -275,9 +275,9 @@ namespace GameLib.Scene
 
 		private void draw(Texture2D texture, int width, int height, Effect effect, SpriteBatch spriteBatch)
 		{
-			// The effect pass wraps the immediate batch, so the sprite is drawn with the shader
-			// during spriteBatch.End(). End must therefore run before the pass ends. SaveState
-			// restores device state afterwards.
+			// The effect pass is begun after the immediate batch has set its own shader, so the
+			// sprite is drawn with the pass's shader at Draw. SaveState restores device state
+			// afterwards.
 			spriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Immediate, SaveStateMode.SaveState);
 			effect.Begin();
 			effect.CurrentTechnique.Passes[0].Begin();
