@@ -17,8 +17,9 @@ namespace GameLib.Animation.Predef
         {
             init(target, 1);
             // Two keyframes of 1/speed each, out to strength and back to 1. A speed of 2 gives 0.5
-            // per keyframe. The animation is not started here.
+            // per keyframe. The animation is not started here; it loops until stopped.
             addScales(1 / speed, 1, strength, 1);
+            Loop = true;
         }
     }
 }
