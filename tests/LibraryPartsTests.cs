@@ -260,13 +260,17 @@ namespace Kuchibi.Tests
             move2.move(new MoveAnimationMultiTarget2D(a, b), 1, 1, new Vector2(3, 4));
             ComboAnimation2D combo = new ComboAnimation2D();
             combo.addAnimation(move2);
-            combo.addAnimation(new Pulse(a, 2, 1));
+            Pulse pulse = new Pulse(a, 2, 1);
+            combo.addAnimation(pulse);
             combo.start();
             run(combo, 0.5f);
             Assert.True(a.Scale > 1);
             run(combo, 2);
             Assert.Equal(new Vector2(3, 4), a.Pos2);
             Assert.Equal(new Vector2(3, 4), b.Pos2);
+            // The pulse goes on until stopped.
+            Assert.True(pulse.isRunning());
+            Assert.True(a.Scale > 1);
 
             // The loops keep going and stay within their bounds.
             RotateLoop2D loop = new RotateLoop2D(b, -1, 1, 0, 1);
@@ -280,6 +284,13 @@ namespace Kuchibi.Tests
             wobble.start();
             run(wobble, 3);
             Assert.InRange(b.Scale, 1f, 1.1f);
+            // A wobble of strength zero leaves scale and rotation as they are.
+            b.Rotation = 0;
+            wobble = new Wobble2D<Target>(b, 0, 1);
+            wobble.start();
+            run(wobble, 1);
+            Assert.Equal(1f, b.Scale);
+            Assert.Equal(0f, b.Rotation);
 
             // Vibration follows its curve; the volume fade lowers the category.
             VibrationAnimation vibration = new VibrationAnimation();

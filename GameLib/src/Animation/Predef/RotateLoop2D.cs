@@ -22,8 +22,9 @@ namespace GameLib.Animation.Predef
         {
             init(target, initialRotation);
             // Time from initialRotation to rotation2, scaled so every section turns at the same
-            // rate. Example: rotation1 0, rotation2 1, initial 0.5, duration 2 gives 1.
-            float firstSectionDuration = (rotation2 - initialRotation) * duration / (rotation2 - rotation1);
+            // rate. Example: rotation1 0, rotation2 1, initial 0.5, duration 2 gives 1. Equal
+            // rotations give 0.
+            float firstSectionDuration = rotation2 == rotation1 ? 0 : (rotation2 - initialRotation) * duration / (rotation2 - rotation1);
             // These are relative turns; the three amounts add up to zero, so each cycle returns to
             // initialRotation and does not drift.
             addRotateBy(firstSectionDuration, 1, rotation2 - initialRotation);

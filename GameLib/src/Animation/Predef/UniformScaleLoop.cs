@@ -22,8 +22,8 @@ namespace GameLib.Animation.Predef
         {
             init(target, initialScale);
             // Time from initialScale to scale2 at the full-sweep rate. Example: scale1 1, scale2
-            // 2, initial 1.5, duration 4 gives 0.5 * 4 / 1 = 2.
-            float firstSectionDuration = (scale2 - initialScale) * duration / (scale2 - scale1);
+            // 2, initial 1.5, duration 4 gives 0.5 * 4 / 1 = 2. Equal scales give 0.
+            float firstSectionDuration = scale2 == scale1 ? 0 : (scale2 - initialScale) * duration / (scale2 - scale1);
             addScales(firstSectionDuration, 1, scale2);
             addScales(duration, 1, scale1);
             // Finishes at initialScale so the loop joins up. Each cycle lasts 2 * duration, and
